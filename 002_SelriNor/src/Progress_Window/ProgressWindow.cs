@@ -1,0 +1,102 @@
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Progress_Window
+{
+    class ProgressWindow
+    {
+        Form f1;
+        ProgressBar bar = new ProgressBar();
+        Button okBtn = new Button();
+        Label centerTxt = new Label();
+        long progressBarMax = 0;
+        public ProgressWindow()
+        {
+            f1 = new Form();
+            f1.ClientSize = new Size(300, 100);
+            f1.StartPosition = FormStartPosition.CenterScreen;
+            f1.Text = "Updating Firmware";
+
+            int width = (int)(f1.Width * 0.7);
+            int height = (int)(f1.Height * 0.2);
+
+            bar.Location = new Point((int)(f1.Width * 0.1), (int)(f1.Height * 0.4));
+            bar.Size = new Size(width, height);
+            bar.MarqueeAnimationSpeed = 10;
+            bar.Maximum = 1000;
+
+            centerTxt.Text = "Programming";
+            centerTxt.Size = new Size(125, 25);
+            centerTxt.Font = new Font("Microsoft Sans Serif", 12, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+            centerTxt.Location = new Point(f1.Width / 2 - centerTxt.Width / 2, 10);
+
+            f1.Controls.Add(bar);
+            f1.Controls.Add(centerTxt);
+
+            f1.Visible = true;
+            f1.Update();
+        }
+
+        public long getMax()
+        {
+            return progressBarMax;
+        }
+
+        public void setMaxProgressBar(long max)
+        {
+            if (max > 0)
+            {
+                progressBarMax = max;
+            }
+            else
+            {
+                progressBarMax = 100;
+            }
+        }
+
+        public void updateProgressBar(long value)
+        {
+            if (value >= progressBarMax)
+            {
+                bar.Value = bar.Maximum - 1;
+                bar.Value += 1;
+            }
+            else if (value == 0)
+            {
+                bar.Value = 1;
+                bar.Value -= 1;
+            }
+            else
+            {
+                float ratio = (float) (value / (float)progressBarMax);
+                int val = (int)(ratio * bar.Maximum);
+
+                if (val == 0 || val == 1)
+                {
+                    bar.Value = 1;
+                }
+                else
+                {
+                    bar.Value = val;
+                    bar.Value -= 1;
+                }
+            }  
+        }
+
+        public void updateCenterString(string str)
+        {
+            f1.Visible = false;
+            centerTxt.Text = str;
+            centerTxt.Size = new Size(125, 25);
+            centerTxt.Font = new Font("Microsoft Sans Serif", 12, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+            centerTxt.Location = new Point(f1.Width / 2 - centerTxt.Width / 2, 10);
+            f1.Visible = true;
+            f1.Update();
+        }
+
+        public void destroyProgressWindow()
+        {
+            f1.Dispose();
+        }
+    }
+}

@@ -1,0 +1,571 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using USBDriver;
+
+namespace USB_HID
+{
+    /// <summary>
+    /// Wraps one HID bootloader connection found by matching "vid&amp;pid" in the device path, and
+    /// sends and receives fixed-size packets over it.
+    /// </summary>
+    public class USBHID
+    {
+        /************
+         * Fields
+         ************/
+        private const int MAX_PKT_SZ = 64;
+        /// <summary>
+        /// One byte larger than MAX_PKT_SZ because writeData puts a zero report ID ahead of the 64
+        /// payload bytes.
+        /// </summary>
+        private const int TX_MAX_PKT_SZ = 65;
+        /// <summary>
+        /// Payload room in a 64-byte command packet after the command byte and the length byte (64
+        /// - 2 = 62).
+        /// </summary>
+        public const int MAX_DATA_SZ = 62;
+        public int deviceNumber;
+        public string uid;
+        string vendorID;
+        string productID;
+        string devicePath;
+        private bool deviceState = false;
+        private USBdriver usbDriver;
+        private USBHID usbConn;
+
+        private BackgroundWorker bgWorker;
+        byte[][] recMsgBuf;
+        ushort recMsgCount = 0;
+        ushort readPtr = 0;
+        ushort writePtr = 0;
+        byte val = 10;
+
+
+        /*******
+         * Constructors
+         **********/
+        //USB v3.0
+        public USBHID(string VID, string PID)
+        {
+            vendorID = VID;
+            productID = PID;
+            // This builds another USBHID through this same constructor, which builds another in
+            // turn, so the recursion only ends when the stack overflows.
+            usbConn = new USBHID("vid_1234", "pid_0007");
+            usbDriver = new USBdriver();
+        }
+
+        //USB v3.1 with Serial Number
+        public USBHID(string VID, string PID, string serial)
+        {
+            vendorID = VID;
+            productID = PID;
+            usbDriver = new USBdriver();
+            // Opens the first matching device whose serial string contains serial, and sets the
+            // connection state from the result.
+            detectDevice(VID, PID, serial);
+        }
+
+        //USB v3.1 with Device Number
+        public USBHID(string VID, string PID, int deviceNumber)
+        {
+            vendorID = VID;
+            productID = PID;
+            
+            usbDriver = new USBdriver();
+            // Opens the interface at this enumeration index without checking VID or PID.
+            detectDevice(deviceNumber);
+        }
+
+        /// <summary>
+        /// Lists every interface whose path holds "vid&amp;pid", recording its enumeration index
+        /// and the path text between the second and third '&amp;'.
+        /// </summary>
+        static public int getDeviceList(string vid, string pid, List<int> deviceList, List<string> deviceUid)
+        {
+            int retval = 0;
+            USBdriver drv = new USBdriver();
+            drv.CT_HidGuid();
+            drv.CT_SetupDiGetClassDevs();
+            int status = -1;
+            int status1 = -1;
+            int status2 = -1;
+            int count = 0;
+            int bufferSize = 0;
+            int requiredSize = 0;
+            // Enumeration stops once CT_SetupDiEnumDeviceInterfaces returns 0, but the path from
+            // that last call is still tested before the loop exits.
+            while (status != 0)
+            {
+                status = drv.CT_SetupDiEnumDeviceInterfaces(count);
+                // The first call, with a zero buffer size, only fills requiredSize; the second
+                // call then reads the path with that size.
+                status1 = drv.CT_SetupDiGetDeviceInterfaceDetail(ref requiredSize, 0);
+
+                bufferSize = requiredSize;
+
+                status2 = drv.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredSize, bufferSize);
+                string tempStr = vid + "&" + pid;
+
+                Console.WriteLine("{0}", drv.DevicePathName);
+                // A match at index 0 is ignored, because the test is "> 0" and not ">= 0".
+                if (drv.DevicePathName.IndexOf(tempStr) > 0)
+                {
+                    deviceList.Add(count);
+                    // Uid is the text between the second and third '&'. If there is no third '&',
+                    // uidEnd is -1 and Substring throws.
+                    int uidStart = drv.DevicePathName.IndexOf('&', (drv.DevicePathName.IndexOf('&') + 1)) + 1;
+                    int uidEnd = drv.DevicePathName.IndexOf('&', uidStart);
+                    deviceUid.Add(drv.DevicePathName.Substring(uidStart, uidEnd - uidStart));
+                    retval++;
+                }
+                count += 1;
+            }
+
+            drv = null;
+            return retval;
+        }
+
+        /// <summary>
+        /// Fills serialList and deviceNumberList in step, one entry per matching interface, and
+        /// returns how many matched. Each handle is opened only long enough to read the serial and
+        /// is then closed.
+        /// </summary>
+        public int detectNumberOfDevices(string VID, string PID, List<string> serialList, List<int> deviceNumberList)
+        {
+            int count = 0;
+            // If nothing matches, deviceNumber stays 0 and devicePath stays empty.
+            deviceNumber = 0;
+            devicePath = string.Empty;
+            usbDriver.CT_HidGuid();
+            usbDriver.CT_SetupDiGetClassDevs();
+            int status = -1;
+            int status1 = -1;
+            int status2 = -1;
+            int deviceIndex = 0;
+            int bufferSize = 0;
+            int requiredSize = 0;
+            serialList.Clear();
+            deviceNumberList.Clear();
+            while (status != 0)
+            {
+                status = usbDriver.CT_SetupDiEnumDeviceInterfaces(deviceIndex);
+                status1 = usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredSize, 0);
+
+                bufferSize = requiredSize;
+
+                status2 = usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredSize, bufferSize);
+                string tempStr = VID + "&" + PID;
+
+                Console.WriteLine("{0}", usbDriver.DevicePathName);
+                if (usbDriver.DevicePathName.IndexOf(tempStr) > 0)
+                {
+                    count++;
+                    deviceNumber = deviceIndex;
+                    devicePath = usbDriver.DevicePathName;
+                    // Selects the matched interface again before the detail calls, since
+                    // CreateFile uses the path those calls return.
+                    usbDriver.CT_SetupDiEnumDeviceInterfaces(deviceNumber);
+                    bufferSize = 0;
+                    requiredSize = 0;
+                    status1 = usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredSize, bufferSize);
+                    status1 = 0;
+                    status1 = usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredSize, bufferSize);
+                    status1 = 0;
+
+                    status1 = usbDriver.CT_CreateFile(devicePath);
+
+                    /**********
+                     * Get Serial Number
+                     ***********/
+                    IntPtr x = Marshal.AllocHGlobal(126);
+
+                    usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, x, 126);
+
+                    // PtrToStringAuto reads as UTF-16 on Windows and stops at the first null, so
+                    // the buffer must come back null-terminated.
+                    string temp = Marshal.PtrToStringAuto(x);
+
+                    Console.WriteLine(temp);
+                    serialList.Add(temp);
+                    deviceNumberList.Add(deviceIndex);
+                    usbDriver.CT_CloseHandle(usbDriver.HidHandle);
+                }
+                deviceIndex++;
+            }
+
+            return serialList.Count;
+        }
+
+        /// <summary>
+        /// Always sets the connection state to true, whatever the enumeration or CreateFile calls
+        /// returned.
+        /// </summary>
+        public bool detectDevice(int deviceNumber)
+        {
+            devicePath = string.Empty;
+            usbDriver.CT_HidGuid();
+            usbDriver.CT_SetupDiGetClassDevs();
+            int status = -1;
+            int status1 = -1;
+            int status2 = -1;
+            int bufferSize = 0;
+            int requiredSize = 0;
+            status = usbDriver.CT_SetupDiEnumDeviceInterfaces(deviceNumber);
+            status1 = usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredSize, 0);
+            bufferSize = requiredSize;
+            status2 = usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredSize, bufferSize);
+
+            this.deviceNumber = deviceNumber;
+            devicePath = usbDriver.DevicePathName;
+
+            usbDriver.CT_SetupDiEnumDeviceInterfaces(deviceNumber);
+            bufferSize = 0;
+            requiredSize = 0;
+            status1 = usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredSize, bufferSize);
+            status1 = 0;
+            status1 = usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredSize, bufferSize);
+            status1 = 0;
+
+            status1 = usbDriver.CT_CreateFile(devicePath);
+
+            int uidStart = devicePath.IndexOf('&',(devicePath.IndexOf('&')+1))+1;
+            int uidEnd = devicePath.IndexOf('&', uidStart);
+            uid = devicePath.Substring(uidStart, uidEnd - uidStart);
+
+            setConnectionState(true);
+
+            return deviceState;
+        }
+
+        /// <summary>
+        /// Needs an open HidHandle, so it must be called after one of the detectDevice overloads
+        /// succeeds.
+        /// </summary>
+        public string getSerialNumber()
+        {
+            /**********
+                  * Get Serial Number
+                  ***********/
+            IntPtr x = Marshal.AllocHGlobal(126);
+
+            usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, x, 126);
+
+            string temp = Marshal.PtrToStringAuto(x);
+            return temp;
+        }
+
+        /// <summary>
+        /// Keeps the first match whose serial contains serial, and leaves its handle open. Each
+        /// non-matching handle is closed before the next index.
+        /// </summary>
+        public bool detectDevice(string VID, string PID, string serial)
+        {
+            bool rval = false;
+            deviceNumber = 0;
+            devicePath = string.Empty;
+            usbDriver.CT_HidGuid();
+            usbDriver.CT_SetupDiGetClassDevs();
+            int status = -1;
+            int status1 = -1;
+            int status2 = -1;
+            int deviceIndex = 0;
+            int bufferSize = 0;
+            int requiredSize = 0;
+            while (status != 0)
+            {
+                status = usbDriver.CT_SetupDiEnumDeviceInterfaces(deviceIndex);
+                status1 = usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredSize, 0);
+                bufferSize = requiredSize;
+                status2 = usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredSize, bufferSize);
+                // Matches on the stored vendorID and productID fields, not on the VID and PID
+                // parameters.
+                string tempStr = vendorID + "&" + productID;
+
+                if (usbDriver.DevicePathName.IndexOf(tempStr) > 0)
+                {
+                    deviceNumber = deviceIndex;
+                    devicePath = usbDriver.DevicePathName;
+                    usbDriver.CT_SetupDiEnumDeviceInterfaces(deviceNumber);
+                    bufferSize = 0;
+                    requiredSize = 0;
+                    status1 = usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredSize, bufferSize);
+                    status1 = 0;
+                    status1 = usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredSize, bufferSize);
+                    status1 = 0;
+
+                    status1 = usbDriver.CT_CreateFile(devicePath);
+                    /**********
+                      * Get Serial Number
+                      ***********/
+                    IntPtr x = Marshal.AllocHGlobal(126);
+
+                    usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, x, 126);
+
+                    string readSerial = Marshal.PtrToStringAuto(x);
+                    Console.WriteLine(readSerial);
+
+                    // This is a substring test, so a short serial can match a longer one. An empty
+                    // serial matches the first device.
+                    if (readSerial.Contains(serial))
+                    {
+                        rval = true;
+                        break;
+                    }
+
+                    usbDriver.CT_CloseHandle(usbDriver.HidHandle);
+                    Console.WriteLine("Closed file handle");
+                }
+                deviceIndex++;
+            }
+            setConnectionState(rval);
+            return deviceState;
+        }
+
+        /// <summary>
+        /// Opens the first matching device, whatever its serial, and leaves its handle open.
+        /// </summary>
+        public bool detectDevice()
+        {
+            bool rval = false;
+            deviceNumber = 0;
+            devicePath = string.Empty;
+            usbDriver.CT_HidGuid();
+            usbDriver.CT_SetupDiGetClassDevs();
+            int status = -1;
+            int status1 = -1;
+            int status2 = -1;
+            int deviceIndex = 0;
+            int bufferSize = 0;
+            int requiredSize = 0;
+            while (status != 0)
+            {
+                status = usbDriver.CT_SetupDiEnumDeviceInterfaces(deviceIndex);
+                status1 = usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredSize, 0);
+                bufferSize = requiredSize;
+                status2 = usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredSize, bufferSize);
+                string tempStr = vendorID + "&" + productID;
+
+                Console.WriteLine("{0}", usbDriver.DevicePathName);
+                if (usbDriver.DevicePathName.IndexOf(tempStr) > 0)
+                {
+                    deviceNumber = deviceIndex;
+                    devicePath = usbDriver.DevicePathName;
+                    rval = true;
+
+                    usbDriver.CT_SetupDiEnumDeviceInterfaces(deviceNumber);
+                    bufferSize = 0;
+                    requiredSize = 0;
+                    status1 = usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredSize, bufferSize);
+                    status1 = 0;
+                    status1 = usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredSize, bufferSize);
+                    status1 = 0;
+                    status1 = usbDriver.CT_CreateFile(devicePath);
+
+                    /**********
+                     * Get Serial Number
+                     ***********/
+                    IntPtr x = Marshal.AllocHGlobal(126);
+
+                    usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, x, 126);
+
+                    string temp = Marshal.PtrToStringAuto(x);
+                    Console.WriteLine(temp);
+                    break;
+                }
+                deviceIndex++;
+            }
+            setConnectionState(rval);
+            return deviceState;
+        }
+
+        private void setConnectionState(bool state)
+        {
+            deviceState = state;
+        }
+
+        public bool getConnectionState()
+        {
+            return deviceState;
+        }
+
+        /// <summary>
+        /// Splits the data into 65-byte reports, each a zero report ID plus 64 data bytes, with the
+        /// last one padded with zeros. Only the result of the last write is returned.
+        /// </summary>
+        public bool writeData(Byte[] bDataToWrite)
+        {
+            bool status = false;
+
+            if (getConnectionState())
+            {
+                try
+                {
+                    int maxLen = TX_MAX_PKT_SZ;
+
+                    int i = 0;
+                    // Empty input sends nothing and returns false.
+                    while (i<bDataToWrite.Length)
+                    {
+                        Byte[] txBuf = new Byte[maxLen];
+                        txBuf[0] = 0;
+                        for (var j = 1; j < txBuf.Length; j++)
+                        {
+                            if (i < bDataToWrite.Length)
+                            {
+                                txBuf[j] = bDataToWrite[i];
+                                i++;
+                            }
+                            else
+                            {
+                                txBuf[j] = 0;
+                            }
+                        }
+                        int bytes_written = 0;
+                        status = ((usbDriver.CT_WriteFile(usbDriver.HidHandle, ref txBuf[0], txBuf.Length, ref bytes_written, 0) != 0) ? true : false);
+                    }
+
+                }
+                catch (AccessViolationException)
+                {
+                    Console.WriteLine("AccessViolationException");
+                    status = false;
+                }
+            }
+            else
+            {
+                Console.WriteLine("Not connected");
+                status = false;
+            }
+            return status;
+        }
+        public Byte[] readData(int length)
+        {
+            return usbDriver.CT_ReadFile(length);
+        }
+
+        /// <summary>
+        /// Returns 1 on success and -1 on failure. A reply is checked only when recLength &gt; 0
+        /// and the send succeeded.
+        /// </summary>
+        public int sendRecieveHID(byte sendCmd, byte[] sendData, UInt16 sendLength, byte recCmd, byte[] recData, UInt16 recLength)
+        {
+            bool sendStatus = false;
+
+            Byte[] outData = Enumerable.Repeat<byte>(0, MAX_PKT_SZ).ToArray();
+            // With V1_RSVD nothing is sent, so sendStatus stays false and no read happens either.
+            if (sendCmd != (byte)Commands.V1_RSVD)
+            {
+                outData[0] = sendCmd;
+                // Payload is capped at 62 bytes. For example, a sendLength of 100 sends only 62
+                // bytes, and the rest is dropped silently.
+                outData[1] = (sendLength > MAX_DATA_SZ)? (byte)MAX_DATA_SZ:(byte)sendLength;
+                if (sendLength > 0)
+                    Array.Copy(sendData, 0, outData, 2, outData[1]);
+                sendStatus = writeData(outData);
+            }
+
+            if (recLength > 0 && sendStatus)
+            {
+                sendStatus = false;
+                outData = readData(MAX_PKT_SZ);
+                if (outData != null)
+                {
+                    // Reply layout is [1]=command and [2]=length, with data from offset 3. The
+                    // length must match exactly, and recData must hold at least recLength bytes.
+                    if ((outData[2] == recLength) && (outData[1] == recCmd))
+                    {
+                        Array.Copy(outData, 3, recData, 0, recLength);
+                        sendStatus = true;
+                    }
+                    else
+                    {
+                        Console.WriteLine("cmd mismatch exp {0} rec {1}", recCmd, outData[1]);
+                        sendStatus = false;
+                        Console.WriteLine("length mismatch exp {0} rec {1}", recLength, outData[2]);
+                        sendStatus = false;
+                    }
+                }
+                else
+                {
+                    Console.WriteLine("Null read");
+                    sendStatus = false;
+                }
+
+            }
+
+            return (sendStatus == true) ? 1 : -1;
+        }
+
+        /// <summary>
+        /// Uses usbConn and recMsgBuf, which only the (VID, PID) constructor or no constructor at
+        /// all would set up. The wait loop spins until recMsgCount becomes nonzero.
+        /// </summary>
+        public void sendReceive(int outMsgType, Byte[] outMsg, int outLength, Byte[] returnData)
+        {
+            if (outMsgType != (int)Commands.V1_RSVD)
+            {
+                // The length is cast to a byte, so an outLength over 255 wraps around in data[1].
+                byte[] data = new byte[2 + outLength];
+
+                data[0] = (byte)outMsgType;
+                data[1] = (byte)outLength;
+
+                if (outLength > 0)
+                {
+                    Array.Copy(outMsg, 0, data, 2, outLength);
+                }
+                usbConn.writeData(data);
+            }
+
+            if (returnData != null)
+            {
+                while(recMsgCount==0) ;
+                for (int i = 0; i < returnData.Length; i++)
+                {
+                    returnData[i] = recMsgBuf[readPtr][i];
+                }
+                readPtr++;
+                // Ring of 10 slots: readPtr goes 0..9 and then wraps to 0.
+                if (readPtr > 9)
+                {
+                    readPtr = 0;
+                }
+                recMsgCount--;
+            }            
+        }
+
+        public int getMaxDataSize()
+        {
+            return MAX_DATA_SZ;
+        }
+
+        /// <summary>
+        /// Sends a 65-byte report filled with val after the zero report ID. Type 0 uses WriteFile
+        /// and any other type uses SetOutputReport. val goes up after each call and wraps after
+        /// 255.
+        /// </summary>
+        public void testSendReport(uint type)
+        {
+            Byte []txBuf = Enumerable.Repeat(val, TX_MAX_PKT_SZ).ToArray();
+            bool sent=false;
+            int bytes_written=0;
+            txBuf[0] = 0;
+            if(type==0)
+            {
+                sent = ((usbDriver.CT_WriteFile(usbDriver.HidHandle, ref txBuf[0], txBuf.Length, ref bytes_written, 0) != 0) ? true : false);
+                Console.WriteLine("writeFile {0} {1} {2}", val, sent, bytes_written);
+            }
+            else
+            {
+                sent = usbDriver.CT_HidD_SetOutputReport(usbDriver.HidHandle, ref txBuf[0], txBuf.Length);
+                Console.WriteLine("setRpt {0} {1} {2}", val, sent, bytes_written);
+            }
+            val++;
+        }
+    }
+}
