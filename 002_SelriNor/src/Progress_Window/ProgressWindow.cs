@@ -3,7 +3,7 @@ using System.Windows.Forms;
 
 namespace Progress_Window
 {
-    class ProgressWindow
+    public class ProgressWindow
     {
         Form f1;
         ProgressBar bar = new ProgressBar();

@@ -53,9 +53,6 @@ namespace USB_HID
         {
             vendorID = VID;
             productID = PID;
-            // This builds another USBHID through this same constructor, which builds another in
-            // turn, so the recursion only ends when the stack overflows.
-            usbConn = new USBHID("vid_1234", "pid_0007");
             usbDriver = new USBdriver();
         }
 
