@@ -111,7 +111,11 @@ namespace Tests
             int completions = 0;
             OnUiThread(done =>
             {
-                bootloader = new Bootloader((sender, e) => progress[((byte[])e.UserState)[0]] = e.ProgressPercentage);
+                bootloader = new Bootloader((sender, e) =>
+                {
+                    int device = ((byte[])e.UserState)[0];
+                    progress[device] = Math.Max(progress.ContainsKey(device) ? progress[device] : 0, e.ProgressPercentage);
+                });
                 bootloader.setFlashCompleteCallback(() => { completions++; done(); });
                 bootloader.updateParrallelDevices(Firmware, false);
             });

@@ -82,8 +82,8 @@ namespace TelneNix
                 }
 
                 var user = Environment.UserName;
-                var version = HttpUtility.UrlEncode(MainWindow.versionPath);
-                var build = HttpUtility.UrlEncode(MainWindow.buildNumber);
+                var version = HttpUtility.UrlEncode(TelneNix.MainWindow.versionPath);
+                var build = HttpUtility.UrlEncode(TelneNix.MainWindow.buildNumber);
                 var msg = HttpUtility.UrlEncode(ex.Message);
                 // DateTime.Today carries only the date, so the time part is always midnight.
                 var timestamp = HttpUtility.UrlEncode(DateTime.Today.ToString());

@@ -55,7 +55,7 @@ namespace TelneNix
                 Console.WriteLine("startUpdate: filename null");
                 CustomMsg1.Show1((string)System.Windows.Application.Current.Resources["Error_filenotfound"], (string)System.Windows.Application.Current.Resources["txt_OK"], this);
             }else
-                SwiALNOTRABtldr.updateDevice(update, true); // start up the update
+                SwiC4RADBtldr.updateDevice(update, true); // start up the update
         }
 
 		/// <summary>
@@ -160,7 +160,7 @@ namespace TelneNix
             cb_Year.ItemsSource = AllMakes;
             cb_Year.SelectedIndex = 0;
 
-            if (isAutoleads)
+            if (isDordevia)
             {
                 AllMakes = new List<string>();
                 AllMakes.Add((string)Application.Current.Resources["txt_Mark"]);
@@ -393,7 +393,7 @@ namespace TelneNix
                     break;
                 case "cb_Year":
                     // year has changed, get the marks
-                    if (isAutoleads)
+                    if (isDordevia)
                     {
                         // Option waits for a mark when marks are in use. Otherwise the year leads
                         // straight to options.
@@ -501,7 +501,7 @@ namespace TelneNix
         // loads the marks
         private void cb_Mark_Load()
         {
-            if (!isAutoleads)
+            if (!isDordevia)
                 return;
 
             if (cb_Make.SelectedItem == null || cb_Model.SelectedItem == null || cb_Year.SelectedItem == null || cb_Make.SelectedIndex == 0 || cb_Model.SelectedIndex == 0 || cb_Year.SelectedIndex == 0)
@@ -561,7 +561,7 @@ namespace TelneNix
         // Loads the Options
         private void cb_Option_Load()
         {
-            if (isAutoleads)
+            if (isDordevia)
             {
                 // The mark at index 0 blocks loading only when it is the placeholder text. A sole
                 // real mark or the not-applicable entry also sits at index 0 and must let options
@@ -594,7 +594,7 @@ namespace TelneNix
 
                 foreach (Dictionary<string, string> dict in carValue)
                 {
-                    if (isAutoleads)
+                    if (isDordevia)
                     {
                         // In this mode options are filtered by mark as well, so the same year can
                         // offer different options per mark.

@@ -135,7 +135,7 @@ namespace TelneNix
                     }
                     else if (deviceProgrammingMode == "Computer")
                     {
-                        if (!SwiALNOTRA.isConnected())
+                        if (!SwiC4RAD.isConnected())
                         {
                             CustomMsg1.Show1(Application.Current.Resources["Message_connectyourdevice"].ToString(), Application.Current.Resources["txt_OK"].ToString(), this);
                         }
@@ -489,7 +489,7 @@ namespace TelneNix
                 // run.
                 if (deviceProgrammingMode != "DIPS" && deviceProgrammingMode != "Computer" && !isDordevia)
                 {
-                    if (!SwiALNOTRA.isConnected())
+                    if (!SwiC4RAD.isConnected())
                         ProgramMode.IsSelected = true;
                     else
                         deviceProgrammingMode = "Computer";
@@ -510,7 +510,7 @@ namespace TelneNix
                 }
                 else if (deviceProgrammingMode == "Computer")
                 {
-                    if (!SwiALNOTRA.isConnected())
+                    if (!SwiC4RAD.isConnected())
                     {
                         CustomMsg1.Show1(Application.Current.Resources["Message_connectyourdevice"].ToString(), Application.Current.Resources["txt_OK"].ToString(), this);
                     }
@@ -557,7 +557,7 @@ namespace TelneNix
                 if (universal.count >= 1 && vehiclespecific.count == 0)
                 {
                     // The label is set only when no unit is connected.
-                    if (!SwiALNOTRA.isConnected())
+                    if (!SwiC4RAD.isConnected())
                         SetLabel(univsalPn);
                     PartNameDordevia = univsalPn;
                     ProgramMode.IsSelected = true;
@@ -611,14 +611,14 @@ namespace TelneNix
             try
             {
                 // When no unit is connected, the method returns false and shows no message.
-                if (SwiALNOTRA.isConnected())
+                if (SwiC4RAD.isConnected())
                 {
                     // Every device call in this method is preceded by StartBackgroundWorkerThread.
                     // Keep that pairing when adding calls.
-                    SwiALNOTRA.StartBackgroundWorkerThread();
-                    byte vehValue = SwiALNOTRA.UMS_getVehicleConfig();
-                    SwiALNOTRA.StartBackgroundWorkerThread();
-                    byte radioValue = SwiALNOTRA.UMS_getRadioConfig();
+                    SwiC4RAD.StartBackgroundWorkerThread();
+                    byte vehValue = SwiC4RAD.UMS_getVehicleConfig();
+                    SwiC4RAD.StartBackgroundWorkerThread();
+                    byte radioValue = SwiC4RAD.UMS_getRadioConfig();
 
                     getConfigValueFromServer();
                     InitailButton1to4Color(themeColor);
@@ -631,11 +631,11 @@ namespace TelneNix
 
                     /////////////////////////Check Dips Down or UP//////////////////////
 
-                    SwiALNOTRA.StartBackgroundWorkerThread();
+                    SwiC4RAD.StartBackgroundWorkerThread();
                     // Writing goes ahead only when the unit reports 0xFF for the vehicle switches.
                     // Any other reading shows the warning and returns false before anything is
                     // written. The radio switch reading is not checked.
-                    SwiALNOTRA.USB_getCurrentDipSwitches(ref vehDIP, ref radioDIP);
+                    SwiC4RAD.USB_getCurrentDipSwitches(ref vehDIP, ref radioDIP);
 
                     if (vehDIP != 0xFF)
                     {
@@ -644,10 +644,10 @@ namespace TelneNix
                         return success;
 
                     }
-                    SwiALNOTRA.StartBackgroundWorkerThread();
-                    byte vehicleWrite = SwiALNOTRA.UMS_setVehicleConfig(newVehicleDips);
-                    SwiALNOTRA.StartBackgroundWorkerThread();
-                    byte radioWriteStatus = SwiALNOTRA.UMS_setRadioConfig(newRadioDips);
+                    SwiC4RAD.StartBackgroundWorkerThread();
+                    byte vehicleWrite = SwiC4RAD.UMS_setVehicleConfig(newVehicleDips);
+                    SwiC4RAD.StartBackgroundWorkerThread();
+                    byte radioWriteStatus = SwiC4RAD.UMS_setRadioConfig(newRadioDips);
 
                     // Both the vehicle write and the radio write must return 0x01. If either
                     // fails, the method returns false without reading back.
@@ -684,8 +684,8 @@ namespace TelneNix
                                 byte[] convertStr = Encoding.ASCII.GetBytes(userValue);
                                 if (convertStr.Length < 33)
                                 {
-                                    SwiALNOTRA.StartBackgroundWorkerThread();
-                                    byte memoryStatus = SwiALNOTRA.SetUserMemory(convertStr);
+                                    SwiC4RAD.StartBackgroundWorkerThread();
+                                    byte memoryStatus = SwiC4RAD.SetUserMemory(convertStr);
                                     // SetUserMemory reports success as 0x0, unlike the config
                                     // writes above, which report success as 0x01.
                                     if (memoryStatus != 0x0)
@@ -696,8 +696,8 @@ namespace TelneNix
                                 else
                                 {
                                     byte[] convertStr1 = Encoding.ASCII.GetBytes(userValue.Substring(0, 32));
-                                    SwiALNOTRA.StartBackgroundWorkerThread();
-                                    byte memoryStatus = SwiALNOTRA.SetUserMemory(convertStr1);
+                                    SwiC4RAD.StartBackgroundWorkerThread();
+                                    byte memoryStatus = SwiC4RAD.SetUserMemory(convertStr1);
                                     if (memoryStatus != 0x0)
                                     {
                                         CustomMsg1.Show1(Application.Current.Resources["Error_FailedMemory"].ToString(), Application.Current.Resources["txt_OK"].ToString(), this);
@@ -724,8 +724,8 @@ namespace TelneNix
                                 byte[] firstEightRemapTable = new byte[16];
                                 byte[] secondEightRemapTable = new byte[16];
                                 RemappingFromWeb(newVehicleDips.ToString(), newRadioDips.ToString(), ref firstEightRemapTable, ref secondEightRemapTable);
-                                SwiALNOTRA.StartBackgroundWorkerThread();
-                                SwiALNOTRA.AMS_setRemapTable(ref firstEightRemapTable, ref secondEightRemapTable);
+                                SwiC4RAD.StartBackgroundWorkerThread();
+                                SwiC4RAD.AMS_setRemapTable(ref firstEightRemapTable, ref secondEightRemapTable);
                                 MappingScreenTrigger();
                                 WriteToLog("Mapping screen is selected.");
                                 string labelForMapping = year1 + "  " + make1 + "  " + model1;
@@ -742,10 +742,10 @@ namespace TelneNix
                     // Success is decided only by reading both configs back and comparing them with
                     // the bytes written. A failed user-memory write shows a warning but does not
                     // change the result.
-                    SwiALNOTRA.StartBackgroundWorkerThread();
-                    byte CarValue = SwiALNOTRA.UMS_getVehicleConfig();
-                    SwiALNOTRA.StartBackgroundWorkerThread();
-                    byte RadioValue = SwiALNOTRA.UMS_getRadioConfig();
+                    SwiC4RAD.StartBackgroundWorkerThread();
+                    byte CarValue = SwiC4RAD.UMS_getVehicleConfig();
+                    SwiC4RAD.StartBackgroundWorkerThread();
+                    byte RadioValue = SwiC4RAD.UMS_getRadioConfig();
                     if (newVehicleDips == CarValue && RadioValue == newRadioDips)
                         success = true;
                     else
@@ -780,7 +780,7 @@ namespace TelneNix
             // otherwise.
             if (isDordevia && !universalRoute)
             {
-                if (SwiALNOTRA.isConnected())
+                if (SwiC4RAD.isConnected())
                     SuccessfulProg.IsSelected = true;
                 else if (deviceProgrammingMode == "DIPS")
                     DIPScreen.IsSelected = true;

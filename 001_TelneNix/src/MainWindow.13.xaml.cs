@@ -16,8 +16,6 @@ using SwiProLib;
 using System.Windows.Threading;
 using System.Web.Script.Serialization;
 using System.Web;
-using TelneNix.locales;
-using Ionic.Zip;
 using mshtml;
 using Microsoft.Win32;
 

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using C4RAD_PCB_MACAddress;
 using System.Windows.Threading;
 using System.IO.Ports;
 

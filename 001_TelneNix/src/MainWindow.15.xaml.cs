@@ -326,6 +326,7 @@ namespace TelneNix
             mainWindow = this;
             mainWindow.Loaded += Window_Loaded;
             mainWindow.Closed += mainWindow_Closed;
+            mainWindow.Closing += MainWindow_Closing;
 
             maingrid = new Wpf.Grid();
             Content = maingrid;

@@ -170,7 +170,7 @@ namespace TelneNix
 
             // There are no braces here, so the lookup below runs only when both conditions hold. A
             // connected device skips it even if radioDIP is 0 or 15.
-            if(!SwiALNOTRA.isConnected())
+            if(!SwiC4RAD.isConnected())
                 if (radioDIP == 0 || radioDIP == 15)
                 {
                     if(CheckForInternetConnection(globalWebPage + "dipset&year=" + year2 + "&make=" + make2 + "&model=" + model2 + "&radio=" + radiomake2 + "&option=" + option2) == true)
@@ -287,10 +287,10 @@ namespace TelneNix
 
             String result = null;
 
-            SwiALNOTRA.StartBackgroundWorkerThread();
+            SwiC4RAD.StartBackgroundWorkerThread();
 
             // This fills vehDIP and radioDIP by ref, and the branch below depends on both.
-            SwiALNOTRA.USB_getCurrentDipSwitches(ref vehDIP, ref radioDIP);
+            SwiC4RAD.USB_getCurrentDipSwitches(ref vehDIP, ref radioDIP);
 
             if (CheckForInternetConnection(globalWebPage + "radiofunctions&radiodipset=" + radioDIP) == true && radioDIP > 0)
             {
@@ -310,9 +310,9 @@ namespace TelneNix
                     button11.IsEnabled = true;
                     button11.Opacity = 1;
 
-                    SwiALNOTRA.StartBackgroundWorkerThread();
+                    SwiC4RAD.StartBackgroundWorkerThread();
 
-                    byte DIP = SwiALNOTRA.UMS_getRadioConfig();
+                    byte DIP = SwiC4RAD.UMS_getRadioConfig();
 
                     var cli = new System.Net.WebClient();
 

@@ -81,7 +81,7 @@ namespace TelneNix
             //Change Manually Mode Page Theme Color
             ManualModeButtonNext.Background = FillBackground("Resources/" + themeColor + "/next_btn.png");
             //Set Manual Rich Text
-            ManuModeRichText.Document = HelperClass.Strings.getManualMode();
+            ManuModeRichText.Document = Strings.getManualMode();
 
 
             if (webRadioData != null)

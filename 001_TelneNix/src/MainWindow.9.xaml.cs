@@ -46,14 +46,14 @@ namespace TelneNix
                 string ProductName = null;
                 string ProductVersion = null;
                 string[] Version = null;
-                if (SwiALNOTRA.isConnected())
+                if (SwiC4RAD.isConnected())
                 {
-                    SwiALNOTRA.StartBackgroundWorkerThread();
-                    ProductName = SwiALNOTRA.getProductName();
-                    SwiALNOTRA.StartBackgroundWorkerThread();
-                    ProductVersion = SwiALNOTRA.getProductVersion();
-                    SwiALNOTRA.StartBackgroundWorkerThread();
-                    Version = SwiALNOTRA.getBootloaderVersions();
+                    SwiC4RAD.StartBackgroundWorkerThread();
+                    ProductName = SwiC4RAD.getProductName();
+                    SwiC4RAD.StartBackgroundWorkerThread();
+                    ProductVersion = SwiC4RAD.getProductVersion();
+                    SwiC4RAD.StartBackgroundWorkerThread();
+                    Version = SwiC4RAD.getBootloaderVersions();
                 }
 
 
@@ -667,7 +667,7 @@ namespace TelneNix
         {
             bool result = false;
 
-            Dispatcher.Invoke(() =>  result = CustomMsg2.Show2(text, btnOK, btnCancel, this));
+            Dispatcher.Invoke(() =>  result = CustomMsg1.Show(text, btnOK, btnCancel, this));
 
             return result;
         }

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Collections;
-using SwiOptionsLib;
 using winforms = System.Windows.Forms;
 using SwiProLib;
 using System.Threading;
@@ -42,7 +41,7 @@ namespace TelneNix
         private string webCarDIP;
         private string webRadioDIP;
         private ArrayList webRadioFunctions;
-        private readonly int radioButtonCount = 14;
+        private int radioButtonCount = 14;
         private Button[] LearnButtons;
         private int learningCounter = 1;
         public int deviceNumber;

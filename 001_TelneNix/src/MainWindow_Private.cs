@@ -34,16 +34,6 @@ namespace TelneNix
         private const int WmDeviceremovecomplete = 0x8004;
         #endregion
 
-        #region DLLImport
-
-        /// <summary>
-        /// The second argument is reserved and must be 0.
-        /// </summary>
-        [DllImport("wininet")]
-        public static extern bool InternetGetConnectedState(out int description, int reservedValue);
-
-        #endregion
-
         /// <summary>
         /// Stops background work while the window closes. e.Cancel is never set, so closing always
         /// proceeds.
@@ -52,6 +42,19 @@ namespace TelneNix
         {
             stopWatcher();
             stopTimerUI1();
+        }
+
+        /// <summary>
+        /// Ends the USB device-notification registration that OnSourceInitialized made.
+        /// </summary>
+        private void stopWatcher()
+        {
+            UsbNotification.UnregisterUsbDeviceNotification();
+        }
+
+        private void stopTimerUI1()
+        {
+            startNextUpdateTimer.Stop();
         }
     }
 }

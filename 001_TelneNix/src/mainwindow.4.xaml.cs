@@ -69,9 +69,9 @@ namespace TelneNix
 
                 byte[] remap2 = new Byte[16];
 
-                SwiALNOTRA.StartBackgroundWorkerThread();
+                SwiC4RAD.StartBackgroundWorkerThread();
 
-                SwiALNOTRA.AMS_getRemapTable(ref remap1, ref remap2); // check before remap, old remap table
+                SwiC4RAD.AMS_getRemapTable(ref remap1, ref remap2); // check before remap, old remap table
 
                 // The device table counts as custom only when the first byte of both tables is
                 // neither 0xff nor 0. If either one holds such a marker, the default table from

@@ -48,7 +48,6 @@ namespace TelneNix
         string firmwareUpdateFileName = null;
         string bootloaderUpdaterFileName = null;
         string bootloaderFileName = null;
-        enum UpdateStep { None, BootloaderUpdater, Bootloader, Firmware };
         UpdateStep nextUpdateStep = UpdateStep.None;
         bool UpdateControlPRO = false;
         bool UpdateCancelorComplete = false;

@@ -30,7 +30,7 @@ namespace SelriNorExample
                 {
                     Console.WriteLine("Device {0}: 100%", device);
                 }
-                percent[device] = e.ProgressPercentage;
+                percent[device] = Math.Max(percent[device], e.ProgressPercentage);
                 window.updateProgressBar(percent.Sum());
             });
 
