@@ -96,10 +96,10 @@ namespace TelneNix
         internal Wpf.Grid PickDeviceGrid;
         internal Shapes.Rectangle PickDeviceRectangle1;
         /// <summary>
-        /// Cp2 and Cp5 share PickDevice_Click, so the sender is the only thing that tells them
+        /// C4RAD and Cp5 share PickDevice_Click, so the sender is the only thing that tells them
         /// apart.
         /// </summary>
-        internal Wpf.Button btnPickDevCp2, btnPickDevCp5, btnPickDevBack;
+        internal Wpf.Button btnPickDevC4RAD, btnPickDevCp5, btnPickDevBack;
 
         internal Wpf.TabItem ProgramMode;
         internal Wpf.Grid ProgramModeGrid;
@@ -283,15 +283,14 @@ namespace TelneNix
         internal Wpf.TabItem SetFirmwareFileLocation;
         internal Wpf.Grid OptionGrid3;
         /// <summary>
-        /// button11 to button15 are placed on OptionGrid3 (SetFirmwareFileLocation), and
-        /// OptionGrid2 gets no children.
+        /// button11 to button15 are the sub-menu in the bottom bar, and OptionGrid2 and OptionGrid3
+        /// get no children.
         /// </summary>
         internal Wpf.Button button11, button12, button13, button14, button15;
 
         internal Wpf.Label copyrightInfo;
         /// <summary>
-        /// The bottom bar is added to maingrid after tabControl1, so it draws above the tabs
-        /// wherever the two overlap.
+        /// The separators before button11 to button15 in the bottom bar.
         /// </summary>
         internal Shapes.Rectangle barRectangle2, barRectangle3, barRectangle4, barRectangle5, barRectangle6;
 
@@ -318,8 +317,8 @@ namespace TelneNix
         }
 
         /// <summary>
-        /// Builds the whole control tree in code. Every child of maingrid gets no row or column
-        /// here, so they all share the first cell and overlap in the order they are added.
+        /// Builds the whole control tree in code. maingrid's children each take a row of their
+        /// own: the top bar, the tab pages, the sub-menu and the copyright line.
         /// </summary>
         private void InitializeComponent()
         {
@@ -359,6 +358,7 @@ namespace TelneNix
             menu_Optionsbtn.Content = lblOption;
 
             tabControl1 = Add(maingrid, new Wpf.TabControl());
+            Wpf.Grid.SetRow(tabControl1, 1);
 
             //Check for update
             CheckForUpdate = new Wpf.TabItem();
@@ -454,8 +454,8 @@ namespace TelneNix
             PickDevice = new Wpf.TabItem();
             PickDeviceGrid = AddTab(PickDevice);
             PickDeviceRectangle1 = Add(PickDeviceGrid, new Shapes.Rectangle());
-            btnPickDevCp2 = Add(PickDeviceGrid, new Wpf.Button());
-            btnPickDevCp2.Click += PickDevice_Click;
+            btnPickDevC4RAD = Add(PickDeviceGrid, new Wpf.Button());
+            btnPickDevC4RAD.Click += PickDevice_Click;
             btnPickDevCp5 = Add(PickDeviceGrid, new Wpf.Button());
             btnPickDevCp5.Click += PickDevice_Click;
             btnPickDevBack = Add(PickDeviceGrid, new Wpf.Button());
@@ -709,6 +709,7 @@ namespace TelneNix
             SWLearnButtonSkip.Click += SWLearnButtonSkip_Click;
             SWLearnButtonStart = Add(ConfigureGrid5, new Wpf.Button());
             SWLearnButtonStart.Click += SWLearnStart_Click;
+            SWLearnButtonStart.Tag = "Start";
             SWLearnButton8 = Add(ConfigureGrid5, new Wpf.Button());
             SWLearnButton9 = Add(ConfigureGrid5, new Wpf.Button());
             SWLearnButton10 = Add(ConfigureGrid5, new Wpf.Button());
@@ -810,24 +811,42 @@ namespace TelneNix
             OptionGrid2 = AddTab(SetConfigureFileLocation);
             SetFirmwareFileLocation = new Wpf.TabItem();
             OptionGrid3 = AddTab(SetFirmwareFileLocation);
-            button11 = Add(OptionGrid3, new Wpf.Button());
-            button11.Click += button11_Click;
-            button12 = Add(OptionGrid3, new Wpf.Button());
-            button12.Click += button12_Click;
-            button13 = Add(OptionGrid3, new Wpf.Button());
-            button13.Click += button13_Click;
-            button14 = Add(OptionGrid3, new Wpf.Button());
-            button14.Click += button14_Click;
-            button15 = Add(OptionGrid3, new Wpf.Button());
-            button15.Click += button15_Click;
 
-            //Bottom bar
+            //Bottom bar: the sub-menu, each button after its separator, below the pages
+            Wpf.StackPanel subMenu = Add(maingrid, new Wpf.StackPanel { Orientation = Wpf.Orientation.Horizontal });
+            Wpf.Grid.SetRow(subMenu, 2);
+            barRectangle2 = Add(subMenu, new Shapes.Rectangle { Width = 1, Fill = System.Windows.Media.Brushes.Gray });
+            button11 = Add(subMenu, new Wpf.Button());
+            button11.Click += button11_Click;
+            barRectangle3 = Add(subMenu, new Shapes.Rectangle { Width = 1, Fill = System.Windows.Media.Brushes.Gray });
+            button12 = Add(subMenu, new Wpf.Button());
+            button12.Click += button12_Click;
+            barRectangle4 = Add(subMenu, new Shapes.Rectangle { Width = 1, Fill = System.Windows.Media.Brushes.Gray });
+            button13 = Add(subMenu, new Wpf.Button());
+            button13.Click += button13_Click;
+            barRectangle5 = Add(subMenu, new Shapes.Rectangle { Width = 1, Fill = System.Windows.Media.Brushes.Gray });
+            button14 = Add(subMenu, new Wpf.Button());
+            button14.Click += button14_Click;
+            barRectangle6 = Add(subMenu, new Shapes.Rectangle { Width = 1, Fill = System.Windows.Media.Brushes.Gray });
+            button15 = Add(subMenu, new Wpf.Button());
+            button15.Click += button15_Click;
             copyrightInfo = Add(maingrid, new Wpf.Label());
-            barRectangle2 = Add(maingrid, new Shapes.Rectangle());
-            barRectangle3 = Add(maingrid, new Shapes.Rectangle());
-            barRectangle4 = Add(maingrid, new Shapes.Rectangle());
-            barRectangle5 = Add(maingrid, new Shapes.Rectangle());
-            barRectangle6 = Add(maingrid, new Shapes.Rectangle());
+            Wpf.Grid.SetRow(copyrightInfo, 3);
+
+            // Rows: the top bar with its menu, the tab pages, the sub-menu, the copyright line.
+            maingrid.RowDefinitions.Add(new Wpf.RowDefinition { Height = GridLength.Auto });
+            maingrid.RowDefinitions.Add(new Wpf.RowDefinition());
+            maingrid.RowDefinitions.Add(new Wpf.RowDefinition { Height = GridLength.Auto });
+            maingrid.RowDefinitions.Add(new Wpf.RowDefinition { Height = GridLength.Auto });
+
+            // Each control kept in a field gets that field's name as its Name, as x:Name gives.
+            foreach (System.Reflection.FieldInfo field in typeof(MainWindow).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
+            {
+                if (field.IsAssembly && field.GetValue(this) is FrameworkElement element)
+                {
+                    element.Name = field.Name;
+                }
+            }
         }
     }
 }

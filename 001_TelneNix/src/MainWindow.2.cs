@@ -35,7 +35,7 @@ namespace TelneNix
             string configLocation = getConfigDirectory();
 
             Microsoft.Win32.OpenFileDialog ReadInDocument = new Microsoft.Win32.OpenFileDialog();
-            ReadInDocument.Filter = "ControlPro doc(.ALNOTRA)|*C4RADupdate";
+            ReadInDocument.Filter = "ControlPro doc (.C4RAD)|*.C4RAD";
 
             if(configLocation != null)
             {

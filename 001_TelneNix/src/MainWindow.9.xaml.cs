@@ -321,7 +321,7 @@ namespace TelneNix
 
             // The firmware label is matched with Contains, not equality, so extra text around it
             // still triggers the update.
-            if (((string)button12.Content).Contains(Application.Current.Resources["btn_Firmware_UpdateALNOTRA"] as string))
+            if (((string)button12.Content).Contains(Application.Current.Resources["btn_Firmware_UpdateC4RAD"] as string))
             {
                 WriteToLog("Update ControlPro screen is selected.");
 

@@ -761,10 +761,10 @@ namespace TelneNix
             // leading space, exactly as compared here.
             if (getProductLabel() != (string)Application.Current.Resources["txt_None"])
             {
-                if (grayButtons.Contains((string)Application.Current.Resources["txt_ManualMode"]))
+                if (grayButtons.Contains((string)Application.Current.Resources["btn_Config_ManualMode"]))
                 {
-                    grayButtons.Remove((string)Application.Current.Resources["txt_ManualMode"]);
-                    if (button13.Content.ToString() == " " + (string)Application.Current.Resources["txt_ManualMode"])
+                    grayButtons.Remove((string)Application.Current.Resources["btn_Config_ManualMode"]);
+                    if (button13.Content.ToString() == " " + (string)Application.Current.Resources["btn_Config_ManualMode"])
                     {
                         button13.IsEnabled = true;
                         button13.Opacity = 1.00;
