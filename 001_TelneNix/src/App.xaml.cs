@@ -52,7 +52,8 @@ namespace TelneNix
             // Catches exceptions raised off the UI dispatcher, which DispatcherUnhandledException
             // does not see.
             AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
-            // MainWindow builds its controls in code, so it is started here rather than from a XAML file.
+            // MainWindow builds its controls in code, so it is started here rather than from a
+            // XAML file.
             new MainWindow().Show();
         }
 
