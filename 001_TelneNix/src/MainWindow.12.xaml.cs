@@ -585,8 +585,8 @@ namespace TelneNix
                 CheckifSuccessprogramming = true;
             else if (isUpdated == -1)
                 CheckifSuccessprogramming = false;
-            // This runs after sendConfigProgramming, so this tab replaces the LearnSW or SWMapping
-            // tab that method may have selected.
+            // This runs after sendConfigProgramming, so this tab is shown in place of the LearnSW or
+            // SWMapping tab that method may have selected. For car DIP "0" Next leads on to LearnSW.
             SuccessfulProg.IsSelected = true;
             var bitmap = new BitmapImage();
             if (CheckifSuccessprogramming)

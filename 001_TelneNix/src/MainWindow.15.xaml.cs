@@ -296,12 +296,18 @@ namespace TelneNix
 
         /// <summary>
         /// Returns the element as its own type, so a field can be assigned and the element added to
-        /// the panel in one expression. Later children draw on top of earlier ones where they
-        /// overlap. An element that already has a parent cannot be added again.
+        /// the panel in one expression. A page's grid gives each child a row of its own, in the
+        /// order they are added; a WebBrowser's row takes the remaining height. An element that
+        /// already has a parent cannot be added again.
         /// </summary>
         private static T Add<T>(Wpf.Panel panel, T element) where T : System.Windows.UIElement
         {
             panel.Children.Add(element);
+            if (panel is Wpf.Grid page && page.Parent is Wpf.TabItem)
+            {
+                page.RowDefinitions.Add(new Wpf.RowDefinition { Height = element is Wpf.WebBrowser ? new GridLength(1, GridUnitType.Star) : GridLength.Auto });
+                Wpf.Grid.SetRow(element, page.RowDefinitions.Count - 1);
+            }
             return element;
         }
 
@@ -340,21 +346,25 @@ namespace TelneNix
             menu_Configbtn = Add(stackpanel1, new Wpf.Button());
             menu_Configbtn.Click += menu_Configbtn_Click;
             lblConfig = new Wpf.Label();
+            lblConfig.SetResourceReference(Wpf.Label.ContentProperty, "configureMenuImage_text");
             menu_Configbtn.Content = lblConfig;
 
             menu_Firmwarebtn = Add(stackpanel1, new Wpf.Button());
             menu_Firmwarebtn.Click += menu_Firmwarebtn_Click;
             lblFirmware = new Wpf.Label();
+            lblFirmware.SetResourceReference(Wpf.Label.ContentProperty, "firmwareMenuImage_text");
             menu_Firmwarebtn.Content = lblFirmware;
 
             menu_Supportbtn = Add(stackpanel1, new Wpf.Button());
             menu_Supportbtn.Click += menu_Supportbtn_Click;
             lblSupport = new Wpf.Label();
+            lblSupport.SetResourceReference(Wpf.Label.ContentProperty, "suppportMenuImage_text");
             menu_Supportbtn.Content = lblSupport;
 
             menu_Optionsbtn = Add(stackpanel1, new Wpf.Button());
             menu_Optionsbtn.Click += menu_Optionbtn_Click;
             lblOption = new Wpf.Label();
+            lblOption.SetResourceReference(Wpf.Label.ContentProperty, "optionsMenuImage_text");
             menu_Optionsbtn.Content = lblOption;
 
             tabControl1 = Add(maingrid, new Wpf.TabControl());

@@ -300,9 +300,14 @@ namespace TelneNix
 
         private void SuccessfulProgButtonNext_Click(object sender, RoutedEventArgs e)
         {
-            // Non-Dordevia always goes to button customizing. Dordevia goes there only on the
+            // A car DIP of "0" goes on to the learn screen that LearnScreenTrigger set up. Otherwise
+            // non-Dordevia always goes to button customizing. Dordevia goes there only on the
             // universal route; otherwise it opens the button mapping screen.
-            if (!isDordevia)
+            if (webCarDIP == "0")
+            {
+                LearnSW.IsSelected = true;
+            }
+            else if (!isDordevia)
             {
                 CustomizeButtonsMapping.IsSelected = true;
             }

@@ -572,6 +572,7 @@ namespace TelneNix
             else
             {
                 WriteToLog("ControlPro is not connected when app starts. Default to Create Config screen.");
+                Button1Press();
                 // With no device there is nothing to load a saved config from, so that button is
                 // grayed.
                 if (!grayButtons.Contains((string)Application.Current.Resources["btn_Config_LoadSavedConfig"]))

@@ -499,8 +499,8 @@ namespace USB_HID
         }
 
         /// <summary>
-        /// Uses usbConn and recMsgBuf, which only the (VID, PID) constructor or no constructor at
-        /// all would set up. The wait loop spins until recMsgCount becomes nonzero.
+        /// Uses usbConn and recMsgBuf, which no constructor or method sets up, so a send throws at
+        /// usbConn. Nothing raises recMsgCount, so the wait loop spins until it becomes nonzero.
         /// </summary>
         public void sendReceive(int outMsgType, Byte[] outMsg, int outLength, Byte[] returnData)
         {
