@@ -297,27 +297,29 @@ namespace TelneNix
         /// <summary>
         /// Returns the element as its own type, so a field can be assigned and the element added to
         /// the panel in one expression. A page's grid gives each child a row of its own, in the
-        /// order they are added; a WebBrowser's row takes the remaining height. An element that
-        /// already has a parent cannot be added again.
+        /// order they are added; a WebBrowser's row takes the remaining height, so its page does
+        /// not scroll. An element that already has a parent cannot be added again.
         /// </summary>
         private static T Add<T>(Wpf.Panel panel, T element) where T : System.Windows.UIElement
         {
             panel.Children.Add(element);
-            if (panel is Wpf.Grid page && page.Parent is Wpf.TabItem)
+            if (panel is Wpf.Grid page && page.Parent is Wpf.ScrollViewer scroller)
             {
+                if (element is Wpf.WebBrowser) scroller.VerticalScrollBarVisibility = Wpf.ScrollBarVisibility.Disabled;
                 page.RowDefinitions.Add(new Wpf.RowDefinition { Height = element is Wpf.WebBrowser ? new GridLength(1, GridUnitType.Star) : GridLength.Auto });
                 Wpf.Grid.SetRow(element, page.RowDefinitions.Count - 1);
             }
             return element;
         }
 
-        //Puts a grid into the tab and the tab into the tab control
+        //Puts a grid into a ScrollViewer, that into the tab and the tab into the tab control; the
+        //page scrolls vertically when it is taller than the tab area
         private Wpf.Grid AddTab(Wpf.TabItem tab)
         {
             // The TabControl must already exist, so tabControl1 has to be created before the first
             // AddTab call. Tabs are numbered in the order of these calls.
             Wpf.Grid grid = new Wpf.Grid();
-            tab.Content = grid;
+            tab.Content = new Wpf.ScrollViewer { VerticalScrollBarVisibility = Wpf.ScrollBarVisibility.Auto, Content = grid };
             tabControl1.Items.Add(tab);
             return grid;
         }
@@ -339,9 +341,9 @@ namespace TelneNix
             //Top bar and menu
             stackpanel1 = Add(maingrid, new Wpf.StackPanel());
             topbarGrid = Add(stackpanel1, new Wpf.Grid());
-            headlogo = Add(topbarGrid, new Wpf.Image());
+            headlogo = Add(topbarGrid, new Wpf.Image { Stretch = System.Windows.Media.Stretch.None });
             lbldevConnected = Add(topbarGrid, new Wpf.TextBlock());
-            imgDevConnected = Add(topbarGrid, new Wpf.Image());
+            imgDevConnected = Add(topbarGrid, new Wpf.Image { Stretch = System.Windows.Media.Stretch.None });
 
             menu_Configbtn = Add(stackpanel1, new Wpf.Button());
             menu_Configbtn.Click += menu_Configbtn_Click;
@@ -591,7 +593,7 @@ namespace TelneNix
             SuccessfulProg = new Wpf.TabItem();
             grdSuccessfulProg = AddTab(SuccessfulProg);
             SuccessRect = Add(grdSuccessfulProg, new Shapes.Rectangle());
-            successfullyprogimg = Add(grdSuccessfulProg, new Wpf.Image());
+            successfullyprogimg = Add(grdSuccessfulProg, new Wpf.Image { Stretch = System.Windows.Media.Stretch.None });
             successfullyprogResult = Add(grdSuccessfulProg, new Wpf.TextBlock());
             txt_SuccessfulProg = Add(grdSuccessfulProg, new Wpf.TextBlock());
             SuccessfulProgButtonBack = Add(grdSuccessfulProg, new Wpf.Button());
@@ -603,7 +605,7 @@ namespace TelneNix
             CompletedProgramming = new Wpf.TabItem();
             grdCompletedProgramming = AddTab(CompletedProgramming);
             CompleteProgRect = Add(grdCompletedProgramming, new Shapes.Rectangle());
-            CompletedProgrammingimg = Add(grdCompletedProgramming, new Wpf.Image());
+            CompletedProgrammingimg = Add(grdCompletedProgramming, new Wpf.Image { Stretch = System.Windows.Media.Stretch.None });
             txt_CompletedProgramming = Add(grdCompletedProgramming, new Wpf.TextBlock());
             Wpf.Button showManuals = Add(grdCompletedProgramming, new Wpf.Button());
             showManuals.Click += showManuals_Click;
@@ -617,7 +619,7 @@ namespace TelneNix
             MainMenuHolderGrid = AddTab(MainMenuHolder);
             MainMenuHolderHeader = Add(MainMenuHolderGrid, new Wpf.Label());
             MainMenuHolderContentGrid = Add(MainMenuHolderGrid, new Wpf.Grid());
-            MainMenuHolderImage = Add(MainMenuHolderContentGrid, new Wpf.Image());
+            MainMenuHolderImage = Add(MainMenuHolderContentGrid, new Wpf.Image { Stretch = System.Windows.Media.Stretch.None });
             MainMenuHolderButtonText = Add(MainMenuHolderContentGrid, new Wpf.TextBlock());
 
             //Installation
