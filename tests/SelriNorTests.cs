@@ -58,6 +58,10 @@ namespace Tests
             Plug("0006:S1A", "0007:S1SWI");
             Bootloader bootloader = new Bootloader();
             Assert.Equal(1, bootloader.getNumOfDevices());
+            Assert.Equal("S1A", bootloader.getDescSn(0));
+            string[] first = new string[5];
+            bootloader.getVersions(0, first);
+            Assert.Equal(new[] { "        ", "01.00", "01.02.00", "00.00.00" }, first.Take(4));
 
             Plug("0006:S1A", "0007:S1SWI", "0006:S1B");
             Assert.True(bootloader.deviceChange());
@@ -187,16 +191,21 @@ namespace Tests
             Assert.Equal(2, hid.detectNumberOfDevices("vid_1234", "pid_0006", serials, indexes));
             Assert.Equal(new[] { "HBL1", "HBL2" }, serials);
 
-            Assert.True(hid.detectDevice("vid_1234", "pid_0006", "BL2"));
+            Assert.True(hid.detectDevice("vid_1234", "pid_0006", "HBL2"));
             Assert.Equal(2, hid.deviceNumber);
             Assert.Equal("HBL2", hid.getSerialNumber());
             Assert.True(new USBHID("vid_1234", "pid_0006", 1).detectDevice(1));
+            Assert.False(new USBHID("vid_1234", "pid_0006", 3).getConnectionState());
 
             byte[] reply = new byte[1];
             Assert.Equal(1, hid.sendRecieveHID(0xF7, null, 0, 0xF8, new byte[16], 16));
             Assert.Equal(-1, hid.sendRecieveHID(0xF1, null, 0, 0xF2, reply, 1));
             Assert.Equal(-1, hid.sendRecieveHID(0xF1, null, 0, 0xF1, reply, 2));
             Assert.False(new USBHID("vid_1234", "pid_0006", "BL3").getConnectionState());
+
+            byte[] raw = new byte[19];
+            Assert.True(System.Threading.Tasks.Task.Run(() => hid.sendReceive(0xF7, null, 0, raw)).Wait(10000));
+            Assert.Equal(new byte[] { 0, 0xF8, 16, (byte)'H', (byte)'B', (byte)'L', (byte)'2' }, raw.Take(7));
 
             hid.testSendReport(0);
             Assert.Equal(0x0A, hid.readData(64)[1]);

@@ -88,7 +88,9 @@ namespace Progress_Window
             f1.Visible = false;
             centerTxt.Text = str;
             centerTxt.Size = new Size(125, 25);
+            Font oldFont = centerTxt.Font;
             centerTxt.Font = new Font("Microsoft Sans Serif", 12, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+            oldFont.Dispose();
             centerTxt.Location = new Point(f1.Width / 2 - centerTxt.Width / 2, 10);
             f1.Visible = true;
             f1.Update();

@@ -43,6 +43,16 @@ namespace SelriNor
             {
                 BootloaderDevice device = new BootloaderDevice();
                 device.usbDevice = new USBHID(btldrVid, btldrPid, indexList[i]);
+                device.commandVersion = getCommandVersion(device);
+                device.descSerialNumber = device.usbDevice.getSerialNumber();
+
+                String[] versions = new String[5];
+                getVersions(device, versions);
+                device.btldrVer = versions[1];
+                device.firmVer = versions[2];
+                device.hwRev = versions[0];
+                device.productName = versions[3];
+                device.devSerial = versions[4];
                 deviceList.Add(device);
             }
 
@@ -238,10 +248,10 @@ namespace SelriNor
         private void flashCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             int err;
-            int devNum = (int)e.Result;
+            int devNum = workerList.Count - 1 - workerList.FindIndex(w => w.worker == sender);
             err = workerList[workerList.Count - 1 - devNum].updateDevice.getLastError();
-            Console.WriteLine("Dev " + e.Result + " done. Status " + err);
-            if (err != 0)
+            Console.WriteLine("Dev " + devNum + " done. Status " + err);
+            if (err != 0 || e.Error != null)
             {
                 Console.WriteLine("FlashComplete: Failed");
             }

@@ -38,7 +38,7 @@ namespace USB_HID
         private USBHID usbConn;
 
         private BackgroundWorker bgWorker;
-        byte[][] recMsgBuf;
+        byte[][] recMsgBuf = new byte[10][];
         ushort recMsgCount = 0;
         ushort readPtr = 0;
         ushort writePtr = 0;
@@ -53,6 +53,7 @@ namespace USB_HID
         {
             vendorID = VID;
             productID = PID;
+            usbConn = this;
             usbDriver = new USBdriver();
         }
 
@@ -61,8 +62,9 @@ namespace USB_HID
         {
             vendorID = VID;
             productID = PID;
+            usbConn = this;
             usbDriver = new USBdriver();
-            // Opens the first matching device whose serial string contains serial, and sets the
+            // Opens the first matching device whose serial string equals serial, and sets the
             // connection state from the result.
             detectDevice(VID, PID, serial);
         }
@@ -72,7 +74,7 @@ namespace USB_HID
         {
             vendorID = VID;
             productID = PID;
-            
+            usbConn = this;
             usbDriver = new USBdriver();
             // Opens the interface at this enumeration index without checking VID or PID.
             detectDevice(deviceNumber);
@@ -186,6 +188,7 @@ namespace USB_HID
                     // PtrToStringAuto reads as UTF-16 on Windows and stops at the first null, so
                     // the buffer must come back null-terminated.
                     string temp = Marshal.PtrToStringAuto(x);
+                    Marshal.FreeHGlobal(x);
 
                     Console.WriteLine(temp);
                     serialList.Add(temp);
@@ -199,8 +202,8 @@ namespace USB_HID
         }
 
         /// <summary>
-        /// Always sets the connection state to true, whatever the enumeration or CreateFile calls
-        /// returned.
+        /// Sets the connection state from the CreateFile result; an index with no device opens
+        /// nothing.
         /// </summary>
         public bool detectDevice(int deviceNumber)
         {
@@ -230,11 +233,14 @@ namespace USB_HID
 
             status1 = usbDriver.CT_CreateFile(devicePath);
 
-            int uidStart = devicePath.IndexOf('&',(devicePath.IndexOf('&')+1))+1;
-            int uidEnd = devicePath.IndexOf('&', uidStart);
-            uid = devicePath.Substring(uidStart, uidEnd - uidStart);
+            if (status1 != -1)
+            {
+                int uidStart = devicePath.IndexOf('&',(devicePath.IndexOf('&')+1))+1;
+                int uidEnd = devicePath.IndexOf('&', uidStart);
+                uid = devicePath.Substring(uidStart, uidEnd - uidStart);
+            }
 
-            setConnectionState(true);
+            setConnectionState(status1 != -1);
 
             return deviceState;
         }
@@ -253,11 +259,12 @@ namespace USB_HID
             usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, x, 126);
 
             string temp = Marshal.PtrToStringAuto(x);
+            Marshal.FreeHGlobal(x);
             return temp;
         }
 
         /// <summary>
-        /// Keeps the first match whose serial contains serial, and leaves its handle open. Each
+        /// Keeps the first match whose serial equals serial, and leaves its handle open. Each
         /// non-matching handle is closed before the next index.
         /// </summary>
         public bool detectDevice(string VID, string PID, string serial)
@@ -279,9 +286,7 @@ namespace USB_HID
                 status1 = usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredSize, 0);
                 bufferSize = requiredSize;
                 status2 = usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredSize, bufferSize);
-                // Matches on the stored vendorID and productID fields, not on the VID and PID
-                // parameters.
-                string tempStr = vendorID + "&" + productID;
+                string tempStr = VID + "&" + PID;
 
                 if (usbDriver.DevicePathName.IndexOf(tempStr) > 0)
                 {
@@ -301,14 +306,13 @@ namespace USB_HID
                       ***********/
                     IntPtr x = Marshal.AllocHGlobal(126);
 
-                    usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, x, 126);
+                    bool serialRead = usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, x, 126);
 
-                    string readSerial = Marshal.PtrToStringAuto(x);
+                    string readSerial = serialRead ? Marshal.PtrToStringAuto(x) : string.Empty;
+                    Marshal.FreeHGlobal(x);
                     Console.WriteLine(readSerial);
 
-                    // This is a substring test, so a short serial can match a longer one. An empty
-                    // serial matches the first device.
-                    if (readSerial.Contains(serial))
+                    if (serialRead && readSerial == serial)
                     {
                         rval = true;
                         break;
@@ -371,6 +375,7 @@ namespace USB_HID
                     usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, x, 126);
 
                     string temp = Marshal.PtrToStringAuto(x);
+                    Marshal.FreeHGlobal(x);
                     Console.WriteLine(temp);
                     break;
                 }
@@ -499,8 +504,8 @@ namespace USB_HID
         }
 
         /// <summary>
-        /// Uses usbConn and recMsgBuf, which no constructor or method sets up, so a send throws at
-        /// usbConn. Nothing raises recMsgCount, so the wait loop spins until it becomes nonzero.
+        /// Writes through usbConn (this connection), then reads the reply into the next slot of
+        /// recMsgBuf when none is waiting, and copies the oldest one into returnData.
         /// </summary>
         public void sendReceive(int outMsgType, Byte[] outMsg, int outLength, Byte[] returnData)
         {
@@ -521,7 +526,12 @@ namespace USB_HID
 
             if (returnData != null)
             {
-                while(recMsgCount==0) ;
+                while (recMsgCount == 0)
+                {
+                    recMsgBuf[writePtr] = readData(MAX_PKT_SZ);
+                    writePtr = (ushort)((writePtr + 1) % recMsgBuf.Length);
+                    recMsgCount++;
+                }
                 for (int i = 0; i < returnData.Length; i++)
                 {
                     returnData[i] = recMsgBuf[readPtr][i];
