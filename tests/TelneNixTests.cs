@@ -11,12 +11,22 @@ namespace Tests
         [Fact]
         public void BootloaderFlashesTheFirmwareAndCallsBack()
         {
-            SelriNorTests.Plug("0007:TSWI", "0006:TBL");
+            SelriNorTests.Plug("0007:TSWI");
             TelneNix.Bootloader bootloader = null;
-            List<int> progress = new List<int>();
             SelriNorTests.OnUiThread(done =>
             {
                 bootloader = new TelneNix.Bootloader();
+                bootloader.setFlashCompleteCallback(() => done());
+                bootloader.updateDevice(SelriNorTests.Firmware, true);
+            });
+            Assert.Equal(1, bootloader.getLastError());
+            Assert.False(new USB_HID1.USBHID("vid_1234", "pid_0006", 1).getConnectionState());
+
+            SelriNorTests.Plug("0007:TSWI", "0006:TBL");
+            List<int> progress = new List<int>();
+            SelriNorTests.OnUiThread(done =>
+            {
+                Assert.True(bootloader.deviceChange());
                 bootloader.setFlashProgressCallback((sender, e) => progress.Add(e.ProgressPercentage));
                 bootloader.setFlashCompleteCallback(() => done());
                 bootloader.updateDevice(SelriNorTests.Firmware, true);

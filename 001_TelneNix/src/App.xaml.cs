@@ -18,10 +18,10 @@ namespace TelneNix
         private void Application_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
         {
             Exception env = e.Exception;
-            DidExecptionHandle = true;
 
             if (!DidExecptionHandle)
             {
+                DidExecptionHandle = true;
                 SendMail(env);
                 Current.Shutdown();
             }
@@ -62,7 +62,7 @@ namespace TelneNix
             Exception env = e.ExceptionObject as Exception;
 
             SendMail(env);
-            Current.Shutdown();
+            Current.Dispatcher.Invoke(() => Current.Shutdown());
         }
 
         private static void SendMail(Exception ex)
@@ -103,9 +103,9 @@ namespace TelneNix
                 data = data.Replace("'", "").Replace("\"", "");
                 var fileSize = data.Length;
 
-                // A new MainWindow is built here only to read its product label, web directory,
-                // manufacturer flag and language for the report.
-                var mainwin = new MainWindow();
+                // A new MainWindow is built here, on the UI thread, only to read its product label,
+                // web directory, manufacturer flag and language for the report.
+                var mainwin = Current.Dispatcher.Invoke(() => new MainWindow());
 
                 string appName;
                 if (mainwin.isDordevia)
@@ -118,15 +118,14 @@ namespace TelneNix
                         "&product=" + HttpUtility.UrlEncode(mainwin.getProductLabel()) +
                         "&timestamp=" + timestamp +
                         "&application=" + HttpUtility.UrlEncode(appName + " C4RADUpdaterPC (User: " +
-                                HttpUtility.UrlEncode(user) + ")") +
+                                user + ")") +
                         "&buildNumber=" + build +
                         "&emailType=" + fileType +
                         "&attachmentdatacrash=" + HttpUtility.UrlEncode(data) +
                         "&language=" + mainwin.AppLanguage;
 
-                var client = new WebClient();
-                client.OpenRead(baseString);
-                client.Dispose();
+                using (var client = new WebClient())
+                    client.OpenRead(baseString).Close();
             }
             catch (Exception ex2)
             {

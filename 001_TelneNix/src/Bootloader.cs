@@ -25,7 +25,7 @@ namespace TelneNix
 		private List<BootloaderUpdateDevice> workerList;
 
 		byte[] recMsgBuf;
-		ushort recMsgCount = 0;
+		volatile ushort recMsgCount = 0;
 
 		BackgroundWorker bgWorker;
 
@@ -102,7 +102,7 @@ namespace TelneNix
 			return BootloaderDev.descSerialNumber;
 		}
         /// <summary>
-        /// Opens the firmware file here. update closes it only at the end of its successful path.
+        /// Opens the firmware file here. flashCompleted closes it, whatever the update's result.
         /// The console progressUpdate is used when no progress callback has been set.
         /// </summary>
         public void updateDevice(string filePath, bool runAfterUpdate)
@@ -140,12 +140,18 @@ namespace TelneNix
         }
 		/// <summary>
 		/// Starts the device only when the update ended with lastError 0 and runAfterUpdate was
-		/// set. The completion callback is called in every case.
+		/// set; an update that threw counts as failed (3). The completion callback is called in
+		/// every case.
 		/// </summary>
 		private void flashCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
 
             int devNum = 0;
+            fileStream.Close();
+            if (e.Error != null && this.lastError == 0)
+            {
+                this.lastError = 3;
+            }
 
             int lastError = this.lastError;
 
@@ -219,14 +225,16 @@ namespace TelneNix
 				{
 					parse = getFileInfo(inputStream);
 
-					inputStream.Close();
-
 				}
 			}
 			catch (Exception e)
 			{
 				System.Console.WriteLine("GetFileInfo: File Exception " + e.ToString());
 
+			}
+			finally
+			{
+				inputStream.Close();
 			}
 
 			return parse;
@@ -354,7 +362,7 @@ namespace TelneNix
         /// Sends a two-byte header (message type, data length) followed by the data, then waits for
         /// the reply collected by ReceiveThread. StartBackgroundWorkerThread must be called just
         /// before this, because it resets recMsgCount to 0; if no receive thread is running, the
-        /// wait below never ends.
+        /// wait below never ends. On a timeout returnData is cleared to zeros.
         /// </summary>
         private void sendReceive(int outMsgType, byte[] outMsg, int outLength, byte[] returnData)
         {
@@ -383,12 +391,16 @@ namespace TelneNix
                 byte[] originalArray = Enumerable.Repeat((byte)0x00, 64).ToArray();
 
                 // block until data is received
-                while (recMsgCount == 0) ;	//  https://msdn.microsoft.com/en-us/library/vstudio/cwen5yyt(v=vs.100).aspx
-                // On a timeout (recMsgCount 255), returnData is left as it was, so it still holds
-                // whatever the previous call put there.
+                System.Threading.SpinWait.SpinUntil(() => recMsgCount != 0);
+                // On a timeout (recMsgCount 255), returnData gets the zeros of originalArray, so no
+                // earlier reply is taken for this one.
                 if (recMsgCount == 1)	// received something rather than a timeout, amd
                 {
                     for (int i = 0; i < returnData.Length; i++) returnData[i] = recMsgBuf[i];
+                }
+                else
+                {
+                    for (int i = 0; i < returnData.Length; i++) returnData[i] = originalArray[i];
                 }
 
 
@@ -409,7 +421,7 @@ namespace TelneNix
         public void update(object sender, DoWorkEventArgs e)
         {
 
-            if (!BootloaderDev.usbDevice.getConnectionState())
+            if (BootloaderDev.usbDevice == null || !BootloaderDev.usbDevice.getConnectionState())
             {
                 lastError = 1;
                 return;
@@ -512,7 +524,7 @@ namespace TelneNix
                     sendReceive(242, writebuff, (ushort)lineLength, returnData);
                 }
 
-                if (returnData[2] != 1 && returnData[3] != 0)
+                if (returnData[2] != 1 || returnData[3] != 0)
                 {
                     retryCount++;
                     System.Console.WriteLine("Failed to write flash data " + retryCount);

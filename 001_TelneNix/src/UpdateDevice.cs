@@ -126,8 +126,8 @@ namespace TelneNix
                     returnVal = device.usbDevice.sendRecieveHID(0xF2, data, (ushort)gotNextLine, 0xF4, recieveData, 2);
                 }
                 Console.WriteLine(" flash data : {0} and {1} ", recieveData[0], recieveData[1]);
-                // A write counts as failed only when byte 0 is not 1 and byte 1 is nonzero.
-                if (recieveData[0] != 1 && recieveData[1] != 0)
+                // A write counts as failed when the HID call fails or the reply is not 1, 0.
+                if (returnVal != 1 || recieveData[0] != 1 || recieveData[1] != 0)
                 {
                     failCount++;
                     Console.WriteLine("Failed to write flash data " + failCount);

@@ -174,7 +174,7 @@ namespace SwiProLib
         /// Count of stored replies. The receive worker increments it and sendReceive waits on it,
         /// then decrements it.
         /// </summary>
-        private UInt16 recMsgCount = 0;
+        private int recMsgCount = 0;
         private UInt16 readPtr = 0;
         private UInt16 writePtr = 0;
 
@@ -330,9 +330,10 @@ namespace SwiProLib
             }
         }
         /// <summary>
-        /// Learn events (0x23 and 0x24) only set learnCommand and are never stored as replies. Any
-        /// other message type is copied from index 1 into slot 0, so slot byte 0 is the type, byte
-        /// 1 the length and the payload starts at byte 2.
+        /// Learn events (0x23 and 0x24) only set learnCommand and are never stored as replies, so
+        /// the worker reads on until a reply comes. Any other message type is copied from index 1
+        /// into slot 0, so slot byte 0 is the type, byte 1 the length and the payload starts at
+        /// byte 2; the worker then ends, as it does when a read fails.
         /// </summary>
         private void ReceiveThread(object sender, DoWorkEventArgs e)
         {
@@ -393,11 +394,12 @@ namespace SwiProLib
                             break;
                         default:
                             Array.Copy(readbuffer, 1, recMsgBuf[0], 0, 64);                            
-                            recMsgCount++; 
-                            break;
+                            System.Threading.Interlocked.Increment(ref recMsgCount);
+                            return;
                     }
                 }                
-                return;
+                else
+                    return;
                 
             }
         }
@@ -428,7 +430,7 @@ namespace SwiProLib
 
                 // Waits with no time limit until the receive worker has counted a reply. If no
                 // reply comes, the caller stays here.
-                do { } while (recMsgCount == 0);
+                do { } while (System.Threading.Volatile.Read(ref recMsgCount) == 0);
                 // Copies returnData.Length bytes from the stored reply, so returnData must be no
                 // longer than 65 bytes.
                 for (Int32 a = 0; a < returnData.Length; a++)
@@ -437,7 +439,7 @@ namespace SwiProLib
                 }
                 readPtr++;
                 readPtr %= 10;
-                recMsgCount--;
+                System.Threading.Interlocked.Decrement(ref recMsgCount);
             }
         }
 

@@ -196,8 +196,8 @@ namespace USB_HID1
                    // 126 bytes hold 63 UTF-16 characters including the terminator. PtrToStringAuto
                    // reads UTF-16 on Windows and stops at the first null.
                    IntPtr buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(126);
-                   usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, buffer, 126);
-                   string str = Marshal.PtrToStringAuto(buffer);
+                   bool serialRead = usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, buffer, 126);
+                   string str = serialRead ? Marshal.PtrToStringAuto(buffer) : string.Empty;
                    Marshal.FreeHGlobal(buffer);
                    Console.WriteLine(str);
                    serialList.Add(str);
@@ -247,11 +247,14 @@ namespace USB_HID1
            p2 = usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredLength, length);
            p2 = 0;
            p2 = usbDriver.CT_CreateFile(devicePath);
-           int uid_start = devicePath.IndexOf('&', devicePath.IndexOf('&') + 1) + 1;
-           int uid_length = devicePath.IndexOf('&', uid_start);
-           uid = devicePath.Substring(uid_start, uid_length - uid_start);
-           // The state becomes true whatever CT_CreateFile returned.
-           this.setConnectionState(true);
+           if (p2 != -1)
+           {
+               int uid_start = devicePath.IndexOf('&', devicePath.IndexOf('&') + 1) + 1;
+               int uid_length = devicePath.IndexOf('&', uid_start);
+               uid = devicePath.Substring(uid_start, uid_length - uid_start);
+           }
+           // The state is true only when CT_CreateFile opened the interface.
+           this.setConnectionState(p2 != -1);
 
            return deviceState;
        }
@@ -262,8 +265,8 @@ namespace USB_HID1
        public string getSerialNumber()
        {
            IntPtr buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(126);
-           usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, buffer, 126);
-           string str = Marshal.PtrToStringAuto(buffer);
+           bool serialRead = usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, buffer, 126);
+           string str = serialRead ? Marshal.PtrToStringAuto(buffer) : string.Empty;
            Marshal.FreeHGlobal(buffer);
            return str;
        }
@@ -297,9 +300,8 @@ namespace USB_HID1
                p3 = usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredLength, length);
 
                //--== Check For Device Match ==--;
-               string devIdentifiers = vendorID + "&" + productID;
+               string devIdentifiers = VID + "&" + PID;
                Console.WriteLine("{0}", usbDriver.DevicePathName);
-               // Matches on the vendorID and productID fields, not on the VID and PID arguments.
                if (usbDriver.DevicePathName.IndexOf(devIdentifiers) > 0)
                {
                    deviceNumber = MemberIndex;
@@ -316,13 +318,12 @@ namespace USB_HID1
                    p2 = usbDriver.CT_CreateFile(devicePath);
 
                    IntPtr buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(126);
-                   usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, buffer, 126);
-                   string str = Marshal.PtrToStringAuto(buffer);
+                   bool serialRead = usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, buffer, 126);
+                   string str = serialRead ? Marshal.PtrToStringAuto(buffer) : string.Empty;
                    Marshal.FreeHGlobal(buffer);
                    Console.WriteLine(str);
-                   // This is a substring test, so the first enumerated device whose serial
-                   // contains the argument wins. A null serial throws.
-                   if (str.Contains(serial))
+                   // The first enumerated device whose serial equals the argument wins.
+                   if (serialRead && str == serial)
                    {
                        foundSerial = true;
                        // Leaving the loop here skips the close below, so the matched handle stays
@@ -392,9 +393,9 @@ namespace USB_HID1
 
                    byte[] serialNumberBuffer = new byte[20];
                    IntPtr buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(126);
-                   usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, buffer, 126);
+                   bool serialRead = usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, buffer, 126);
 
-                   string str = Marshal.PtrToStringAuto(buffer);
+                   string str = serialRead ? Marshal.PtrToStringAuto(buffer) : string.Empty;
                    Marshal.FreeHGlobal(buffer);
                    Console.WriteLine(str);
 
@@ -455,9 +456,10 @@ namespace USB_HID1
 
                        int tmpNumberOfBytesWritten = 0;
                        var hidHandle = usbDriver.HidHandle;
-                       // Each pass overwrites the result, so the return value reflects only the
-                       // last chunk.
+                       // A failed chunk ends the write, so the return value is false.
                        bUSBWriteFileState = usbDriver.CT_WriteFile(hidHandle, ref buffer[0], buffer.Length, ref tmpNumberOfBytesWritten, 0) != 0;
+                       if (!bUSBWriteFileState)
+                           break;
                    }
                }
 

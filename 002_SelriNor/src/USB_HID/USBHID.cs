@@ -183,11 +183,11 @@ namespace USB_HID
                      ***********/
                     IntPtr x = Marshal.AllocHGlobal(126);
 
-                    usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, x, 126);
+                    bool serialRead = usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, x, 126);
 
                     // PtrToStringAuto reads as UTF-16 on Windows and stops at the first null, so
                     // the buffer must come back null-terminated.
-                    string temp = Marshal.PtrToStringAuto(x);
+                    string temp = serialRead ? Marshal.PtrToStringAuto(x) : string.Empty;
                     Marshal.FreeHGlobal(x);
 
                     Console.WriteLine(temp);
@@ -256,9 +256,9 @@ namespace USB_HID
                   ***********/
             IntPtr x = Marshal.AllocHGlobal(126);
 
-            usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, x, 126);
+            bool serialRead = usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, x, 126);
 
-            string temp = Marshal.PtrToStringAuto(x);
+            string temp = serialRead ? Marshal.PtrToStringAuto(x) : string.Empty;
             Marshal.FreeHGlobal(x);
             return temp;
         }
@@ -372,9 +372,9 @@ namespace USB_HID
                      ***********/
                     IntPtr x = Marshal.AllocHGlobal(126);
 
-                    usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, x, 126);
+                    bool serialRead = usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, x, 126);
 
-                    string temp = Marshal.PtrToStringAuto(x);
+                    string temp = serialRead ? Marshal.PtrToStringAuto(x) : string.Empty;
                     Marshal.FreeHGlobal(x);
                     Console.WriteLine(temp);
                     break;
@@ -397,7 +397,7 @@ namespace USB_HID
 
         /// <summary>
         /// Splits the data into 65-byte reports, each a zero report ID plus 64 data bytes, with the
-        /// last one padded with zeros. Only the result of the last write is returned.
+        /// last one padded with zeros. A failed write ends it and false is returned.
         /// </summary>
         public bool writeData(Byte[] bDataToWrite)
         {
@@ -429,6 +429,10 @@ namespace USB_HID
                         }
                         int bytes_written = 0;
                         status = ((usbDriver.CT_WriteFile(usbDriver.HidHandle, ref txBuf[0], txBuf.Length, ref bytes_written, 0) != 0) ? true : false);
+                        if (!status)
+                        {
+                            break;
+                        }
                     }
 
                 }
