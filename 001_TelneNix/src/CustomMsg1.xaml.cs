@@ -52,8 +52,10 @@ namespace TelneNix
             // Turns the two-character sequence backslash-n into a real line break, so
             // "Line1\nLine2" passed as a literal shows on two lines.
             Text = Text.Replace(@"\n", "\n");
-            // Count is 1 while a dialog from Show or Show1 is open; the click handlers reset it to
-            // 0. Otherwise the previous MsgBox is closed before being replaced.
+            // Closing the dialog with its own close box answers false.
+            Result = false;
+            // Count is 1 while a dialog from Show or Show1 is open; it is reset to 0 when the dialog
+            // closes. Otherwise the previous MsgBox is closed before being replaced.
             if (Count == 0)
             {
                 Count = 1;
@@ -65,8 +67,7 @@ namespace TelneNix
                 MsgBox.MsgButton2.Visibility = Visibility.Visible;
                 MsgBox.MsgButton3.Visibility = Visibility.Collapsed;
                 MsgBox.Owner = owner;
-                // owner must not be null. It stays dimmed until a button handler sets its opacity
-                // back to 1.
+                // owner must not be null. It stays dimmed until the dialog closes.
                 owner.Opacity = 0.6;
                 // Blocks until the dialog closes, and then Result holds the value set by the
                 // button handler.
@@ -86,12 +87,15 @@ namespace TelneNix
                 owner.Opacity = 0.6;
                 MsgBox.ShowDialog();
             }
+            owner.Opacity = 1;
+            Count = 0;
             return Result;
         }
 
         public static bool Show1(string Text, string btnCancel, Window owner)
         {
             Text = Text.Replace(@"\n", "\n");
+            Result = false;
             if (Count == 0)
             {
                 Count = 1;
@@ -122,6 +126,8 @@ namespace TelneNix
                 owner.Opacity = 0.6;
                 MsgBox.ShowDialog();
             }
+            owner.Opacity = 1;
+            Count = 0;
             return Result;
         }
 

@@ -566,7 +566,7 @@ namespace TelneNix
                 // The mark at index 0 blocks loading only when it is the placeholder text. A sole
                 // real mark or the not-applicable entry also sits at index 0 and must let options
                 // load.
-                if (cb_Make.SelectedItem == null || cb_Model.SelectedItem == null || cb_Year.SelectedItem == null || cb_Mark.SelectedItem == null || cb_Make.SelectedIndex == 0 || cb_Model.SelectedIndex == 0 || cb_Year.SelectedIndex == 0 || (cb_Mark.SelectedIndex == 0 && (cb_Mark.SelectedValue.ToString().ToLower().Contains((string)Application.Current.Resources["txt_Mark"]))))
+                if (cb_Make.SelectedItem == null || cb_Model.SelectedItem == null || cb_Year.SelectedItem == null || cb_Mark.SelectedItem == null || cb_Make.SelectedIndex == 0 || cb_Model.SelectedIndex == 0 || cb_Year.SelectedIndex == 0 || (cb_Mark.SelectedIndex == 0 && (cb_Mark.SelectedValue.ToString().ToLower().Contains(((string)Application.Current.Resources["txt_Mark"]).ToLower()))))
                     return;
             }
             else
@@ -590,7 +590,8 @@ namespace TelneNix
                 string yearSelected = cb_Year.SelectedItem.ToString();
                 string modelSelected = cb_Model.SelectedItem.ToString();
                 string makeSelected = cb_Make.SelectedItem.ToString();
-                string markSelected = cb_Mark.SelectedItem.ToString();
+                // The mark list is filled only when isDordevia is set.
+                string markSelected = isDordevia ? cb_Mark.SelectedItem.ToString() : null;
 
                 foreach (Dictionary<string, string> dict in carValue)
                 {
@@ -642,10 +643,18 @@ namespace TelneNix
             // appended directly to globalWebPage and followed by the language parameter.
             if (webRadioData == null && CheckForInternetConnection(globalWebPage + "radios"))
             {
-                WebClient wc = new WebClient();
-                webCarData = wc.DownloadString(globalWebPage + "cars" + "&language=" + AppLanguage);
-                webRadioData = wc.DownloadString(globalWebPage + "radios" + "&language=" + AppLanguage);
-                wc.Dispose();                
+                try
+                {
+                    using (WebClient wc = new WebClient())
+                    {
+                        webCarData = wc.DownloadString(globalWebPage + "cars" + "&language=" + AppLanguage);
+                        webRadioData = wc.DownloadString(globalWebPage + "radios" + "&language=" + AppLanguage);
+                    }
+                }
+                catch (WebException ex)
+                {
+                    Console.WriteLine(ex);
+                }
             }
 
             if (webRadioData != null)

@@ -700,6 +700,7 @@ namespace TelneNix
                 ellipse5.Visibility = Visibility.Visible;
                 userManualWeb.Visibility = Visibility.Collapsed;
                 userManualWeb.Navigate(globalWebPage + "techdocs&language=" + AppLanguage);
+                userManualWeb.Navigated -= userManualWeb_Navigated;
                 userManualWeb.Navigated += new NavigatedEventHandler(userManualWeb_Navigated);
             }
             else

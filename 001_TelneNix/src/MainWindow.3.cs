@@ -55,9 +55,9 @@ namespace TelneNix
             // If this check fails, both downloads are skipped and the mapping lists stay empty.
             if (CheckForInternetConnection(globalWebPage + "mappingtable&cardipset=" + car + "&radiodipset=" + radio + "&language=" + AppLanguage))
             {
-                WebClient nonApiClient = new WebClient();
-                string json = nonApiClient.DownloadString(globalWebPage + "mappingtable&cardipset=" + car + "&radiodipset=" + radio + "&language=" + AppLanguage);
-                nonApiClient.Dispose();
+                string json;
+                using (WebClient nonApiClient = new WebClient())
+                    json = nonApiClient.DownloadString(globalWebPage + "mappingtable&cardipset=" + car + "&radiodipset=" + radio + "&language=" + AppLanguage);
                 JavaScriptSerializer serializer = new JavaScriptSerializer();
                 var inVehicles = serializer.Deserialize<Dictionary<string, dynamic>>(json);
                 carMapping = inVehicles["mapping"]["car"];
@@ -89,9 +89,9 @@ namespace TelneNix
                 // If this request is skipped, the combo boxes still get an empty function list.
                 if (CheckForInternetConnection(globalWebPage + "radiofunctions&radiodipset=" + radio + "&language=" + AppLanguage))
                 {
-                    WebClient nonApiClient2 = new WebClient();
-                    string json2 = nonApiClient2.DownloadString(globalWebPage + "radiofunctions&radiodipset=" + radio + "&language=" + AppLanguage);
-                    nonApiClient2.Dispose();
+                    string json2;
+                    using (WebClient nonApiClient2 = new WebClient())
+                        json2 = nonApiClient2.DownloadString(globalWebPage + "radiofunctions&radiodipset=" + radio + "&language=" + AppLanguage);
                     if (json2 != null)
                     {
                         JavaScriptSerializer serializer2 = new JavaScriptSerializer();
@@ -107,7 +107,7 @@ namespace TelneNix
                             }
                             // Null entries and entries whose text starts with "1" are left out of
                             // the function list.
-                            if(rFun[i]!=null && rFun[i].ToString().Substring(0,1)!="1")
+                            if(rFun[i]!=null && !rFun[i].ToString().StartsWith("1"))
                             {
                                 tempLine = rFun[i].ToString();
                                 radioFunctions.Add(tempLine);

@@ -33,8 +33,7 @@ namespace TelneNix
             try
             {
                 this.Cursor = Cursors.Wait;
-                // This connection-based state is overwritten by the navigation branch at the end,
-                // unless an exception is thrown before that point.
+                // The navigation branch at the end enables Send-to-CP only while a unit is connected.
                 if (SwiC4RAD.isConnected() == false)
                 {
                     SendToCPButton.IsEnabled = false;
@@ -87,9 +86,9 @@ namespace TelneNix
                     // The check and the download build the same URL, so change both together.
                     if (CheckForInternetConnection(globalWebPage + "carbuttons&cardipset=" + V + "&language=" + AppLanguage) == true)
                     {
-                        WebClient wc = new WebClient();
-                        String strResult = wc.DownloadString(globalWebPage + "carbuttons&cardipset=" + V + "&language=" + AppLanguage);
-                        wc.Dispose();
+                        String strResult;
+                        using (WebClient wc = new WebClient())
+                            strResult = wc.DownloadString(globalWebPage + "carbuttons&cardipset=" + V + "&language=" + AppLanguage);
                         var javaScriptSerializer = new JavaScriptSerializer();
                         dynamic jsonObject = javaScriptSerializer.Deserialize<Dictionary<string, object>>(strResult);
 
@@ -206,7 +205,7 @@ namespace TelneNix
                     btnSWMappingBack.Visibility = Visibility.Hidden;
                     SaveConfigFileButton.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
                     SaveConfigFileButton.Margin = new Thickness(73, 0, 0, 7);
-                    SendToCPButton.IsEnabled = true;
+                    SendToCPButton.IsEnabled = SwiC4RAD.isConnected();
                     SendToCPButton.Visibility = Visibility.Visible;
                 }
             } catch (Exception e) {

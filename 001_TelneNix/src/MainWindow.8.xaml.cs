@@ -124,16 +124,21 @@ namespace TelneNix
                 // it.
                 if (CheckForInternetConnection((globalWebPage + "radiofunctions&radiodipset=" + radioDIP)))
                 {
-                    WebClient client = new WebClient();
-                    searchForan = client.DownloadString((globalWebPage + "radiofunctions&radiodipset=" + radioDIP + "&language=" + AppLanguage));
-                    client.Dispose();
+                    try
+                    {
+                        using (WebClient client = new WebClient())
+                            searchForan = client.DownloadString((globalWebPage + "radiofunctions&radiodipset=" + radioDIP + "&language=" + AppLanguage));
 
-                    var jsSerializer = new System.Web.Script.Serialization.JavaScriptSerializer();
-                    dynObj = jsSerializer.Deserialize<Dictionary<string, object>>(searchForan);
-                    radioDIPResult = dynObj["radio"];
-                    if (!string.IsNullOrEmpty(radioDIPResult))
-                        cb_ManualModeRadio.SelectedItem = radioDIPResult;
-
+                        var jsSerializer = new System.Web.Script.Serialization.JavaScriptSerializer();
+                        dynObj = jsSerializer.Deserialize<Dictionary<string, object>>(searchForan);
+                        radioDIPResult = dynObj["radio"];
+                        if (!string.IsNullOrEmpty(radioDIPResult))
+                            cb_ManualModeRadio.SelectedItem = radioDIPResult;
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.WriteLine(ex);
+                    }
                 }
             }
             else
@@ -154,8 +159,8 @@ namespace TelneNix
         }
         private void ManualProdModeNext_Click(object sender, RoutedEventArgs e)
         {
-            // Index 0 is the "select radio" placeholder inserted in ManualMode.
-            if (cb_ManualModeRadio.SelectedIndex == 0)
+            // Index 0 is the "select radio" placeholder inserted in ManualMode; -1 is no selection.
+            if (cb_ManualModeRadio.SelectedIndex <= 0)
             {
                 var result = CustomMsg1.Show1((string)Application.Current.Resources["Warning_RadioRequired"], (string)Application.Current.Resources["txt_OK"], this);
             }
@@ -242,8 +247,10 @@ namespace TelneNix
                 else
                     CustomMsg1.Show1((string)Application.Current.Resources["Warning_NoDataWebsite"], (string)Application.Current.Resources["txt_OK"], this);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Console.WriteLine(ex);
+                CustomMsg1.Show1((string)Application.Current.Resources["Warning_NoDataWebsite"], (string)Application.Current.Resources["txt_OK"], this);
             }
         }
 

@@ -121,9 +121,11 @@ namespace TelneNix
             }
             catch (Exception e)
             {
-                // Any failure is written only to the console, so the About screen may be left
-                // partly filled.
+                // A failed device read leaves the About screen partly filled; it is shown with a
+                // message.
                 System.Console.WriteLine(e.Message);
+                AboutScreen.IsSelected = true;
+                CustomMsg1.Show1((string)Application.Current.Resources["Warning_BoardNotConnected"], (string)Application.Current.Resources["txt_OK"], this);
             }
         }
 
@@ -132,7 +134,8 @@ namespace TelneNix
         {
             // Clearing the items in ShowAbout raises this event while the list is empty, so that
             // case must return early.
-            if (cb_aboutLanguage.Items.Count == 0 || cb_aboutLanguage.SelectedValue == "") return;
+            // Index 0 is the "Select" entry, whose value is empty.
+            if (cb_aboutLanguage.Items.Count == 0 || cb_aboutLanguage.SelectedIndex <= 0) return;
 
             ComboBox cb = (ComboBox)sender;
 
@@ -234,11 +237,20 @@ namespace TelneNix
 
 
                 string result = "";
-                WebClient client = new WebClient();
-
-                // This request runs on the UI thread, so the window stays blocked until the server
-                // answers.
-                result = client.DownloadString(data1);
+                using (WebClient client = new WebClient())
+                {
+                    // This request runs on the UI thread, so the window stays blocked until the
+                    // server answers. A failed request leaves result empty, so the failure message
+                    // shows.
+                    try
+                    {
+                        result = client.DownloadString(data1);
+                    }
+                    catch (WebException ex)
+                    {
+                        Console.WriteLine(ex);
+                    }
+                }
 
 
                 SupportTicketWeb.Visibility = System.Windows.Visibility.Hidden;
@@ -267,8 +279,6 @@ namespace TelneNix
                     Thread.Sleep(1000);
                 }
 
-
-                client.Dispose();
 
                 webNavigated = SupportTicketWeb.Source.ToString();
                 // If the browser is still on the submit page, it is sent back to the support page
@@ -303,6 +313,7 @@ namespace TelneNix
                     videoWeb.Visibility = System.Windows.Visibility.Hidden;
 
                     videoWeb.Navigate(globalWebPage + "videos&language=" + AppLanguage);
+                    videoWeb.Navigated -= videoWeb_Navigated;
                     videoWeb.Navigated += new NavigatedEventHandler(videoWeb_Navigated);
                 }
                 else
@@ -449,6 +460,7 @@ namespace TelneNix
 
                     string url = globalWebPage + "techdocs&language=" + AppLanguage;
                     userManualWeb.Navigate(globalWebPage + "techdocs&language=" + AppLanguage);
+                    userManualWeb.Navigated -= userManualWeb_Navigated;
                     userManualWeb.Navigated += new NavigatedEventHandler(userManualWeb_Navigated);
                 }
                 else
@@ -500,6 +512,7 @@ namespace TelneNix
 
         private void videoWeb_Navigated(object sender, NavigationEventArgs e)
         {
+            ellipse4.Visibility = System.Windows.Visibility.Hidden;
             videoWeb.Visibility = System.Windows.Visibility.Visible;
         }
 
@@ -584,7 +597,7 @@ namespace TelneNix
 
         public void updateTextBlock(TextBlock current, TextBlock update, String Content)
         {
-            Dispatcher.Invoke(() => current = update);
+            Dispatcher.Invoke(() => current.Text = Content);
         }
 
         /// <summary>

@@ -23,10 +23,9 @@ namespace TelneNix
             // them leaves the screen untouched instead of half filled.
             if (CheckForInternetConnection(globalWebPage + "mappingtable&cardipset=" + dipCar + "&radiodipset=" + dipRadio + "&radio=" + radiomake2 + "&language=" + AppLanguage) == false) return;
 
-            System.Net.WebClient RadioClient = new System.Net.WebClient();
-
-            string radioResult = RadioClient.DownloadString(globalWebPage + "radiofunctions&radiodipset=" + dipRadio + "&language=" + AppLanguage);
-            RadioClient.Dispose();
+            string radioResult;
+            using (System.Net.WebClient RadioClient = new System.Net.WebClient())
+                radioResult = RadioClient.DownloadString(globalWebPage + "radiofunctions&radiodipset=" + dipRadio + "&language=" + AppLanguage);
 
             System.Web.Script.Serialization.JavaScriptSerializer radioObject = new System.Web.Script.Serialization.JavaScriptSerializer();
             var radioValues = radioObject.Deserialize<Dictionary<string, dynamic>>(radioResult);
@@ -35,15 +34,14 @@ namespace TelneNix
             // of it.
             System.Collections.ArrayList radioFuncs = radioValues["radio functions"];
 
-            System.Net.WebClient mappingClient = new System.Net.WebClient();
-
-            String result = mappingClient.DownloadString(globalWebPage + "mappingtable&cardipset=" + dipCar + "&radiodipset=" + dipRadio + "&radio=" + radiomake2 + "&language=" + AppLanguage);
+            String result;
+            using (System.Net.WebClient mappingClient = new System.Net.WebClient())
+                result = mappingClient.DownloadString(globalWebPage + "mappingtable&cardipset=" + dipCar + "&radiodipset=" + dipRadio + "&radio=" + radiomake2 + "&language=" + AppLanguage);
 
             string urlADD = globalWebPage + "mappingtable&cardipset=" + dipCar + "&radiodipset=" + dipRadio + "&radio=" + radiomake2 + "&language=" + AppLanguage;
 
             Console.WriteLine(urlADD);
 
-            mappingClient.Dispose();
             System.Web.Script.Serialization.JavaScriptSerializer obj1 = new System.Web.Script.Serialization.JavaScriptSerializer();
             var RATable = obj1.Deserialize<Dictionary<string, dynamic>>(result);
             // "car" and "radio" are parallel lists: the car function at a position is mapped to

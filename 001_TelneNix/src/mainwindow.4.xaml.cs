@@ -25,12 +25,11 @@ namespace TelneNix
             {
                 // When the check fails, the method returns without any message, and the dropdowns
                 // keep their current selections.
-                if (!CheckForInternetConnection(globalWebPage + "mappingtablecardipset=" + dipCar + "&radiodipset=" + dipRadio + "&language=" + AppLanguage)) return;
+                if (!CheckForInternetConnection(globalWebPage + "mappingtable&cardipset=" + dipCar + "&radiodipset=" + dipRadio + "&language=" + AppLanguage)) return;
 
-                WebClient Wclient = new WebClient();
-                string Wresult = Wclient.DownloadString(globalWebPage + "radiofunctions&radiodipset=" + dipRadio + "&language=" + AppLanguage);
-
-                Wclient.Dispose();
+                string Wresult;
+                using (WebClient Wclient = new WebClient())
+                    Wresult = Wclient.DownloadString(globalWebPage + "radiofunctions&radiodipset=" + dipRadio + "&language=" + AppLanguage);
 
                 JavaScriptSerializer jsonSerializer1 = new JavaScriptSerializer();
 
@@ -42,10 +41,9 @@ namespace TelneNix
 
                 ArrayList arr2 = funcList;
 
-                WebClient Wclient1 = new WebClient();
-                string Wresult1 = Wclient1.DownloadString(globalWebPage + "mappingtable&cardipset=" + dipCar + "&radiodipset=" + dipRadio + "&language=" + AppLanguage);
-
-                Wclient1.Dispose();
+                string Wresult1;
+                using (WebClient Wclient1 = new WebClient())
+                    Wresult1 = Wclient1.DownloadString(globalWebPage + "mappingtable&cardipset=" + dipCar + "&radiodipset=" + dipRadio + "&language=" + AppLanguage);
 
                 JavaScriptSerializer jsonSerializer2 = new JavaScriptSerializer();
 

@@ -129,12 +129,13 @@ namespace TelneNix
             // webCarData and webRadioData both stay null.
             if (CheckForInternetConnection(globalWebPage + "cars") && CheckForInternetConnection(globalWebPage + "radios"))
             {
-                WebClient wc = new WebClient();
                 // AppLanguage is whatever ChangeResourceFile left in it, because that method has
                 // already run.
-                webCarData = wc.DownloadString(globalWebPage + "cars&language=" + AppLanguage);
-                webRadioData = wc.DownloadString(globalWebPage + "radios&language=" + AppLanguage);
-                wc.Dispose();
+                using (WebClient wc = new WebClient())
+                {
+                    webCarData = wc.DownloadString(globalWebPage + "cars&language=" + AppLanguage);
+                    webRadioData = wc.DownloadString(globalWebPage + "radios&language=" + AppLanguage);
+                }
             }
             else
             {
@@ -168,9 +169,10 @@ namespace TelneNix
 
             // Only the first WMI result is used. If the query returns nothing, edition stays
             // empty, Contains is false and no warning is shown.
-            ManagementObjectSearcher searchProcedure = new ManagementObjectSearcher("SELECT Caption FROM Win32_OperatingSystem");
             string edition = string.Empty;
-            foreach (ManagementObject item in searchProcedure.Get())
+            using (ManagementObjectSearcher searchProcedure = new ManagementObjectSearcher("SELECT Caption FROM Win32_OperatingSystem"))
+            using (ManagementObjectCollection results = searchProcedure.Get())
+            foreach (ManagementObject item in results)
             {
                 edition = item["Caption"].ToString();
                 break;
@@ -240,7 +242,7 @@ namespace TelneNix
         /// <summary>
         /// Merged dictionaries are cleared and then one is added, so every string and style lookup
         /// afterwards comes from this single dictionary. When isDordevia is false the language
-        /// setting is ignored and the PAC dictionary is always used. An unrecognised or empty
+        /// setting is ignored: the PAC dictionary is always used, in English. An unrecognised or empty
         /// culture falls back to the English Dordevia dictionary.
         /// </summary>
         public void ChangeResourceFile()
@@ -290,9 +292,9 @@ namespace TelneNix
             else
             {
                 resourcePath = "/Resources/Styles/DictionaryPAC.xaml";
+                AppLanguage = "en";
             }
 
-            AppLanguage = "en";
             Uri resourceLocater = new Uri(resourcePath, System.UriKind.Relative);
             // LoadComponent throws if the path names no compiled resource. The result is added
             // without a null check.
@@ -751,7 +753,7 @@ namespace TelneNix
                         SetLabel(vehiclespecific.part_list[0].partnumber);
                     }
                     else
-                        SetLabel((string)Application.Current.Resources["Device1"]);
+                        SetLabel((string)Application.Current.Resources["Device2"]);
 
                 }
                 else
