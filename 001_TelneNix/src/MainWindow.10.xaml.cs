@@ -429,7 +429,7 @@ namespace TelneNix
                                         catch (Exception e)
                                         {
                                             s = "FAIL";
-                                            Directory.Delete(update_filepath, true);
+                                            Directory.Delete(firmwareDir, true);
                                         }
                                     }
                                     else s = "NONE";
@@ -456,6 +456,7 @@ namespace TelneNix
                                         update_filepath = "";
 
                                         update_filepath = CpxUpddirectory + @"\" + (string)Application.Current.Resources["Device1"] + "_" + logDate + ".C4RADupdate";
+                                        cr.updateFilePath = update_filepath;
                                         System.IO.File.Create(update_filepath).Close();
 
                                         file = new StreamWriter(update_filepath, false);
@@ -502,7 +503,8 @@ namespace TelneNix
                                             Directory.CreateDirectory(firmwarepath);
                                         
                                         update_filepath = "";
-                                        update_filepath = firmwarepath + @"\Files\" + (string)Application.Current.Resources["Device1"] + "_" + logDate + ".C4RADupdate";
+                                        // A firmware folder that already is the Files folder is used as it is.
+                                        update_filepath = (firmwarepath.ToLower().Contains(@"\files") ? firmwarepath : firmwarepath + @"\Files") + @"\" + (string)Application.Current.Resources["Device1"] + "_" + logDate + ".C4RADupdate";
                                         cr.updateFilePath = update_filepath;
                                         System.IO.File.Create(update_filepath).Close();
 

@@ -32,7 +32,7 @@ namespace TelneNix
             WriteToLog("Installation screen NEXT button is pressed.");
             // This reachability check uses the *2 fields as they stood before this click, because
             // they are refreshed further down. If the check fails, only the warning is shown.
-            if (!CheckForInternetConnection(globalWebPage + "dipset&year=" + year2 + "&make=" + make2 + "&model=" + model2 + "&radio=" + radiomake2 + "&mark" + mark2 + "&option=" + option2))
+            if (!CheckForInternetConnection(globalWebPage + "dipset&year=" + year2 + "&make=" + make2 + "&model=" + model2 + "&radio=" + radiomake2 + "&mark=" + mark2 + "&option=" + option2))
             {
                 CustomMsg1.Show1(Application.Current.Resources["Warning_ServerNotAvailable"].ToString(), Application.Current.Resources["txt_OK"].ToString(), this);
             }
@@ -158,9 +158,8 @@ namespace TelneNix
             if (CheckForInternetConnection(globalWebPage + "cp2uni_partnames"))
             {
                 string uri = globalWebPage + "cp2uni_partnames&client=pc&color=blue&make=" + make2 + "&model=" + model2 + "&year=" + year2 + "&mark=" + mark2 + "&option=" + option2 + "&language=" + AppLanguage;
-                WebClient webClient = new WebClient();
-                webconfigdata = webClient.DownloadString(uri);
-                webClient.Dispose();
+                using (WebClient webClient = new WebClient())
+                    webconfigdata = webClient.DownloadString(uri);
             }
             if (!string.IsNullOrWhiteSpace(webconfigdata))
             {
@@ -298,6 +297,7 @@ namespace TelneNix
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                CustomMsg1.Show1(Application.Current.Resources["Warning_NoDataWebsite"].ToString(), Application.Current.Resources["txt_OK"].ToString(), this);
             }
         }
 
@@ -312,13 +312,12 @@ namespace TelneNix
             {
                 webCofigUrl = globalWebPage + "dipset&year=" + year2 + "&make=" + make2 + "&model=" + model2 + "&radio=" + radiomake2 + "&option=" + option2 + "&language=" + AppLanguage;
             }
-            // When the server is unreachable, the method warns and leaves webConfigData, webCarDIP
-            // and webRadioDIP as they were.
+            // When the server is unreachable, the method warns and clears webConfigData, so no
+            // earlier vehicle's webCarDIP and webRadioDIP are used.
             if (CheckForInternetConnection(webCofigUrl))
             {
-                WebClient webClient = new WebClient();
-                webConfigData = webClient.DownloadString(webCofigUrl);
-                webClient.Dispose();
+                using (WebClient webClient = new WebClient())
+                    webConfigData = webClient.DownloadString(webCofigUrl);
                 var javaScriptSerializer = new JavaScriptSerializer();
                 // The response must be a JSON object containing both "car dipset" and "radio
                 // dipset". A missing key throws KeyNotFoundException to the caller.
@@ -329,6 +328,7 @@ namespace TelneNix
             }
             else
             {
+                webConfigData = null;
                 CustomMsg1.Show1(Application.Current.Resources["Warning_ServerNotAvailable"].ToString(), Application.Current.Resources["txt_OK"].ToString(), this);
             }
         }
@@ -340,7 +340,7 @@ namespace TelneNix
         private void getDefConfigValueFromServer()
         {
             string webCofigUrl = "";
-            if (!isDordevia)
+            if (isDordevia)
             {
                 webCofigUrl = globalWebPage + "dipset&year=" + year2 + "&make=" + make2 + "&model=" + model2 + "&radio=" + manualModeRadio + "&option=" + option2 + "&mark=" + mark2 + "&language=" + AppLanguage;
             }
@@ -351,15 +351,15 @@ namespace TelneNix
             
             if (CheckForInternetConnection(webCofigUrl))
             {
-                WebClient webClient = new WebClient();
-                webConfigData = webClient.DownloadString(webCofigUrl);
-                webClient.Dispose();
+                using (WebClient webClient = new WebClient())
+                    webConfigData = webClient.DownloadString(webCofigUrl);
                 var javaScriptSerializer = new JavaScriptSerializer();
                 var data = javaScriptSerializer.Deserialize<Dictionary<string, dynamic>>(webConfigData);
                 webRadioDIP = data["radio dipset"];
             }
             else
             {
+                webConfigData = null;
                 CustomMsg1.Show1(Application.Current.Resources["Warning_ServerNotAvailable"].ToString(), Application.Current.Resources["txt_OK"].ToString(), this);
             }
         }
@@ -545,8 +545,8 @@ namespace TelneNix
                 cp2parts parts = getPartname();
                 if (parts.part != null)
                 {
-                    universal = parts.part.Find(x => x.producttype.Contains("CP2-UNI"));
-                    vehiclespecific = parts.part.Find(x => x.producttype.Contains("VEHICLE_SPECIFIC"));
+                    universal = parts.part.Find(x => x.producttype.Contains("CP2-UNI")) ?? universal;
+                    vehiclespecific = parts.part.Find(x => x.producttype.Contains("VEHICLE_SPECIFIC")) ?? vehiclespecific;
                 }
 
                 string univsalPn = "";
@@ -621,6 +621,8 @@ namespace TelneNix
                     byte radioValue = SwiC4RAD.UMS_getRadioConfig();
 
                     getConfigValueFromServer();
+                    if (webConfigData == null)
+                        return success;
                     InitailButton1to4Color(themeColor);
                     InitialButton11to16Color(themeColor);
                     menu_Configbtn.Background = FillBackground("Resources\\" + themeColor + "\\config-icon-hover.png");

@@ -175,6 +175,7 @@ namespace TelneNix
             catch (Exception exp)
             {
                 Console.WriteLine(exp.Message);
+                CustomMsg1.Show1((string)Application.Current.Resources["Error_FailedUMS"], (string)Application.Current.Resources["txt_OK"], this);
             }
         }
 
@@ -671,8 +672,18 @@ namespace TelneNix
                 // WebRequest follows redirects by default, so the server's redirect target decides
                 // the result. All ticket fields, including the log, travel in the query string.
                 request.Method = "HEAD";
-                WebResponse response = request.GetResponse();
-                string responseUri = response.ResponseUri.AbsoluteUri.ToString();
+                // A failed request leaves responseUri empty, so the problem message shows.
+                string responseUri = "";
+                try
+                {
+                    using (WebResponse response = request.GetResponse())
+                        responseUri = response.ResponseUri.AbsoluteUri.ToString();
+                }
+                catch (WebException ex)
+                {
+                    Console.WriteLine(ex);
+                }
+                httpReq.Dispose();
                 if (responseUri.ToLower().Contains("success=true"))
                 {
                     CustomMsg1.Show1("Your ticket was submitted successfully.", "ok", this);

@@ -71,6 +71,8 @@ namespace TelneNix
         notificationHandle = RegisterDeviceNotification(windowHandle,
             devBroadcastDeviceInterfaceBuffer,
             0);
+        // Windows keeps its own copy of the filter, so the buffer is freed here.
+        Marshal.FreeHGlobal(devBroadcastDeviceInterfaceBuffer);
 
       }
 
@@ -122,7 +124,7 @@ namespace TelneNix
 
       public string producttype { get; set; }
       public int count { get; set; }
-      public List<partList> part_list { get; set; }
+      public List<partList> part_list { get; set; } = new List<partList>();
     }
 
     public class partList

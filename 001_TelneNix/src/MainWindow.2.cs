@@ -102,6 +102,7 @@ namespace TelneNix
                         else
                         {
                             CustomMsg1.Show1((string)Application.Current.Resources["txt_FileFormatIsWrong"], (string)Application.Current.Resources["txt_OK"], this);
+                            return;
                         }
 
                     }
@@ -109,6 +110,7 @@ namespace TelneNix
                     {
                         CustomMsg1.Show1((string)Application.Current.Resources["txt_FailToLoadConfigFile"], (string)Application.Current.Resources["txt_OK"], this);
                         Console.WriteLine(e);
+                        return;
                     }
                     finally
                     {
@@ -117,9 +119,8 @@ namespace TelneNix
 
 
 
-                    // Everything from here runs whether the file loaded, had the wrong format or
-                    // failed. The mapping tab then opens with whatever webRadioDIP holds at that
-                    // point.
+                    // Everything from here runs only when the file loaded; a wrong format or a
+                    // failure has returned above, after the reader was closed.
                     InitailButton1to4Color(themeColor);
                     InitialButton11to16Color(themeColor);
 

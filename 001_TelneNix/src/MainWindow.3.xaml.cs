@@ -108,7 +108,7 @@ namespace TelneNix
         /// Table layout: index 0 is a header byte and slots 1..15 are buttons. 0xFE marks a button
         /// slot with no combo box entry, and 0xFF marks slots at or past the button count.
         /// </summary>
-        private void RemappingToSend(SortedDictionary<int, string> comboboxDict,  byte[] functionTable, byte[] pressTable)
+        private void RemappingToSend(SortedDictionary<int, string> comboboxDict, ref byte[] functionTable, ref byte[] pressTable)
         {
             functionTable = new byte[16];
             pressTable = new byte[16];
@@ -190,17 +190,17 @@ namespace TelneNix
                 functionTable = new byte[16];
                 pressTable = new byte[16];
 
-                var client = new WebClient();
-                string jsonRadioFunctions = client.DownloadString(globalWebPage + "radiofunctions&radiodipset=" + radio + "&language=" + AppLanguage);
-                client.Dispose();
+                string jsonRadioFunctions;
+                using (var client = new WebClient())
+                    jsonRadioFunctions = client.DownloadString(globalWebPage + "radiofunctions&radiodipset=" + radio + "&language=" + AppLanguage);
 
                 var jss = new JavaScriptSerializer();
                 var dictRadio = jss.Deserialize<Dictionary<string, dynamic>>(jsonRadioFunctions);
                 ArrayList arrayRadio = dictRadio["radio functions"];
 
-                var clientMapping = new WebClient();
-                string jsonMapping = clientMapping.DownloadString(globalWebPage + "mappingtable&cardipset=" + car + "&radiodipset=" + radio + "&language=" + AppLanguage);
-                clientMapping.Dispose();
+                string jsonMapping;
+                using (var clientMapping = new WebClient())
+                    jsonMapping = clientMapping.DownloadString(globalWebPage + "mappingtable&cardipset=" + car + "&radiodipset=" + radio + "&language=" + AppLanguage);
 
                 var jssFromWeb = new JavaScriptSerializer();
                 var dictMappingFromWeb = jssFromWeb.Deserialize<Dictionary<string, dynamic>>(jsonMapping);
@@ -223,10 +223,9 @@ namespace TelneNix
                         {
                             string stringFromCombobox = comboboxDict[i];
                             string[] funcButtonName = MappingFunc(stringFromCombobox);
-                            if (funcButtonName != null)
+                            // A label missing from the car list leaves the slot unmapped (0).
+                            if (funcButtonName != null && stringArrayCarFuncWeb.Contains(funcButtonName[0]))
                             {
-                                // A label missing from the car list leaves the index at 0, so the
-                                // first mapping entry is used.
                                 int indexFindFromWeb = 0;
                                 if (stringArrayCarFuncWeb.Contains(funcButtonName[0]))
                                 {
@@ -289,17 +288,17 @@ namespace TelneNix
             if (!CheckForInternetConnection(globalWebPage + "radiofunctions&radiodipset=" + dipRadio + "&language=" + AppLanguage)) { }
             else
             {
-                var client = new WebClient();
-                string jsonRadioFunctions = client.DownloadString(globalWebPage + "radiofunctions&radiodipset=" + dipRadio + "&language=" + AppLanguage);
-                client.Dispose();
+                string jsonRadioFunctions;
+                using (var client = new WebClient())
+                    jsonRadioFunctions = client.DownloadString(globalWebPage + "radiofunctions&radiodipset=" + dipRadio + "&language=" + AppLanguage);
 
                 var jss = new JavaScriptSerializer();
                 var dictRadio = jss.Deserialize<Dictionary<string, dynamic>>(jsonRadioFunctions);
                 ArrayList arrayRadio = dictRadio["radio functions"];
 
-                var clientMapping = new WebClient();
-                string jsonMapping = clientMapping.DownloadString(globalWebPage + "mappingtable&cardipset=" + dipCar + "&radiodipset=" + dipRadio + "&language=" + AppLanguage);
-                clientMapping.Dispose();
+                string jsonMapping;
+                using (var clientMapping = new WebClient())
+                    jsonMapping = clientMapping.DownloadString(globalWebPage + "mappingtable&cardipset=" + dipCar + "&radiodipset=" + dipRadio + "&language=" + AppLanguage);
 
                 var jssFromWeb = new JavaScriptSerializer();
                 var dictMappingFromWeb = jssFromWeb.Deserialize<Dictionary<string, dynamic>>(jsonMapping);
@@ -319,8 +318,9 @@ namespace TelneNix
                 // the radio list, with press type 0. Repeated names write the same slot again.
                 foreach (string f in stringArrayMappingRF)
                 {
-                    // Entries not in the radio list, including null, are skipped.
-                    if (stringArrayRadio.Contains(f) && f != null)
+                    // Entries not in the radio list, including null, are skipped, and so are those
+                    // past slot 15, the last in the table.
+                    if (stringArrayRadio.Contains(f) && f != null && Array.IndexOf(stringArrayRadio, f) < 15)
                     {
                         int idxButton = Array.FindIndex(stringArrayRadio, a => a == f) + 1;
                         table1[idxButton] = Convert.ToByte(idxButton);

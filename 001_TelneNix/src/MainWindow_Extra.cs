@@ -393,7 +393,7 @@ namespace TelneNix
                         // Layout: two fixed signature bytes, the car code byte, the radio code
                         // byte, then table1 and table2 back to back with no length prefix. A
                         // reader must already know both table sizes.
-                        writer = new BinaryWriter(File.OpenWrite(outputFile));
+                        writer = new BinaryWriter(File.Create(outputFile));
                         writer.Write(new byte[2] { 0x3C, 0xE9 });
                         // Convert.ToByte parses car and radio as numbers 0 to 255. Text out of
                         // range or not numeric throws and shows the save-failed message.
@@ -409,6 +409,7 @@ namespace TelneNix
                     }
                     catch (Exception ex)
                     {
+                        if (writer != null) writer.Close();
                         CustomMsg1.Show1((string)Application.Current.Resources["Message_FailtoSaveConfigFile"], (string)Application.Current.Resources["txt_OK"], this);
                         Console.WriteLine(ex);
                     }
@@ -469,7 +470,7 @@ namespace TelneNix
                         {
                             // Same byte layout as the default-folder branch. Keep both writers in
                             // step.
-                            writer = new BinaryWriter(File.OpenWrite(outputFile));
+                            writer = new BinaryWriter(File.Create(outputFile));
                             writer.Write(new byte[2] { 0x3C, 0xE9 });
                             writer.Write(Convert.ToByte(car));
                             writer.Write(Convert.ToByte(radio));
@@ -483,6 +484,7 @@ namespace TelneNix
                         }
                         catch (Exception ex)
                         {
+                            if (writer != null) writer.Close();
                             CustomMsg1.Show1((string)Application.Current.Resources["Message_FailtoSaveConfigFile"], (string)Application.Current.Resources["txt_OK"], this);
                             Console.WriteLine(ex);
                         }

@@ -196,11 +196,8 @@ namespace TelneNix {
             if (url != "") {
                 //Create correct path
                 string batPath = System.Environment.CurrentDirectory + @"\UpdateFiles\" + product + @"\" + release;
-                // Keeps batPath from the first occurrence of release onward. For example, with
-                // release "2.1" this is "2.1", a path relative to the current directory, unless
-                // "2.1" also occurs earlier in the path. An empty release gives index 0 and the
-                // whole path.
-                string filepath = batPath.Substring(batPath.IndexOf(release));
+                // The file is named after the release, inside the product's release folder.
+                string filepath = batPath + @"\" + release;
                 //If the directory dosent excist
                 if (!System.IO.Directory.Exists(batPath)) {
                     //Create directory
