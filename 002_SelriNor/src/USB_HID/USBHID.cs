@@ -530,7 +530,7 @@ namespace USB_HID
 
             if (returnData != null)
             {
-                while (recMsgCount == 0)
+                if (recMsgCount == 0)
                 {
                     recMsgBuf[writePtr] = readData(MAX_PKT_SZ);
                     writePtr = (ushort)((writePtr + 1) % recMsgBuf.Length);
