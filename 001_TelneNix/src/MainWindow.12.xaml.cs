@@ -197,7 +197,7 @@ namespace TelneNix
 
                     // The JSON values arrive as dynamic, either a number or a string.
                     // Convert.ToInt32 accepts both. Text that is not a number throws, and the
-                    // catch below only writes to the console, so the DIP tab is not selected.
+                    // catch below shows the no-data warning, so the DIP tab is not selected.
                     int carDipsValue = Convert.ToInt32(webCarDIP);
                     int radioDipsValue = Convert.ToInt32(webRadioDIP);
 

@@ -85,8 +85,7 @@ namespace TelneNix
                 if (SwiC4RAD.isConnected())
                 {
                     // Convert.ToByte(string) returns 0 for null. It throws on non-numeric text or
-                    // values above 255. The catch below only writes to the console, so the user
-                    // sees no message in that case.
+                    // values above 255, and the catch below shows the failure message.
                     byte vdip = Convert.ToByte(webCarDIP);
                     byte rdip = Convert.ToByte(webRadioDIP);
                     SwiC4RAD.StartBackgroundWorkerThread();

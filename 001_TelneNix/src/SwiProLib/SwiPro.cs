@@ -610,7 +610,9 @@ namespace SwiProLib
                 table[a] = ubufferRec[a + 2];
             }
             // Type 0 sends nothing and reads the next reply, the second part of the table. Its
-            // length byte sets how many more bytes follow.
+            // length byte sets how many more bytes follow. The worker ends after each stored
+            // reply, so it is started again to read this one.
+            StartBackgroundWorkerThread();
             sendReceive(0x00, null, 0, ubufferRec);
             // The table must hold 62 bytes plus the second reply's length.
             for (byte a = 0; a < ubufferRec[1]; a++)
