@@ -37,12 +37,11 @@ namespace USB_HID
         private USBdriver usbDriver;
         private USBHID usbConn;
 
-        private BackgroundWorker bgWorker;
         byte[][] recMsgBuf = new byte[10][];
         ushort recMsgCount = 0;
         ushort readPtr = 0;
         ushort writePtr = 0;
-        byte val = 10;
+        byte testReportValue = 10;
 
 
         /*******
@@ -91,8 +90,6 @@ namespace USB_HID
             drv.CT_HidGuid();
             drv.CT_SetupDiGetClassDevs();
             int status = -1;
-            int status1 = -1;
-            int status2 = -1;
             int count = 0;
             int bufferSize = 0;
             int requiredSize = 0;
@@ -103,16 +100,16 @@ namespace USB_HID
                 status = drv.CT_SetupDiEnumDeviceInterfaces(count);
                 // The first call, with a zero buffer size, only fills requiredSize; the second
                 // call then reads the path with that size.
-                status1 = drv.CT_SetupDiGetDeviceInterfaceDetail(ref requiredSize, 0);
+                drv.CT_SetupDiGetDeviceInterfaceDetail(ref requiredSize, 0);
 
                 bufferSize = requiredSize;
 
-                status2 = drv.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredSize, bufferSize);
-                string tempStr = vid + "&" + pid;
+                drv.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredSize, bufferSize);
+                string vidPid = vid + "&" + pid;
 
                 Console.WriteLine("{0}", drv.DevicePathName);
                 // A match at index 0 is ignored, because the test is "> 0" and not ">= 0".
-                if (drv.DevicePathName.IndexOf(tempStr) > 0)
+                if (drv.DevicePathName.IndexOf(vidPid) > 0)
                 {
                     deviceList.Add(count);
                     // Uid is the text between the second and third '&'. If there is no third '&',
@@ -125,7 +122,6 @@ namespace USB_HID
                 count += 1;
             }
 
-            drv = null;
             return retval;
         }
 
@@ -143,8 +139,6 @@ namespace USB_HID
             usbDriver.CT_HidGuid();
             usbDriver.CT_SetupDiGetClassDevs();
             int status = -1;
-            int status1 = -1;
-            int status2 = -1;
             int deviceIndex = 0;
             int bufferSize = 0;
             int requiredSize = 0;
@@ -153,15 +147,15 @@ namespace USB_HID
             while (status != 0)
             {
                 status = usbDriver.CT_SetupDiEnumDeviceInterfaces(deviceIndex);
-                status1 = usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredSize, 0);
+                usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredSize, 0);
 
                 bufferSize = requiredSize;
 
-                status2 = usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredSize, bufferSize);
-                string tempStr = VID + "&" + PID;
+                usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredSize, bufferSize);
+                string vidPid = VID + "&" + PID;
 
                 Console.WriteLine("{0}", usbDriver.DevicePathName);
-                if (usbDriver.DevicePathName.IndexOf(tempStr) > 0)
+                if (usbDriver.DevicePathName.IndexOf(vidPid) > 0)
                 {
                     count++;
                     deviceNumber = deviceIndex;
@@ -171,27 +165,25 @@ namespace USB_HID
                     usbDriver.CT_SetupDiEnumDeviceInterfaces(deviceNumber);
                     bufferSize = 0;
                     requiredSize = 0;
-                    status1 = usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredSize, bufferSize);
-                    status1 = 0;
-                    status1 = usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredSize, bufferSize);
-                    status1 = 0;
+                    usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredSize, bufferSize);
+                    usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredSize, bufferSize);
 
-                    status1 = usbDriver.CT_CreateFile(devicePath);
+                    usbDriver.CT_CreateFile(devicePath);
 
                     /**********
                      * Get Serial Number
                      ***********/
-                    IntPtr x = Marshal.AllocHGlobal(126);
+                    IntPtr serialBuffer = Marshal.AllocHGlobal(126);
 
-                    bool serialRead = usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, x, 126);
+                    bool serialRead = usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, serialBuffer, 126);
 
                     // PtrToStringAuto reads as UTF-16 on Windows and stops at the first null, so
                     // the buffer must come back null-terminated.
-                    string temp = serialRead ? Marshal.PtrToStringAuto(x) : string.Empty;
-                    Marshal.FreeHGlobal(x);
+                    string serial = serialRead ? Marshal.PtrToStringAuto(serialBuffer) : string.Empty;
+                    Marshal.FreeHGlobal(serialBuffer);
 
-                    Console.WriteLine(temp);
-                    serialList.Add(temp);
+                    Console.WriteLine(serial);
+                    serialList.Add(serial);
                     deviceNumberList.Add(deviceIndex);
                     usbDriver.CT_CloseHandle(usbDriver.HidHandle);
                 }
@@ -210,15 +202,13 @@ namespace USB_HID
             devicePath = string.Empty;
             usbDriver.CT_HidGuid();
             usbDriver.CT_SetupDiGetClassDevs();
-            int status = -1;
             int status1 = -1;
-            int status2 = -1;
             int bufferSize = 0;
             int requiredSize = 0;
-            status = usbDriver.CT_SetupDiEnumDeviceInterfaces(deviceNumber);
-            status1 = usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredSize, 0);
+            usbDriver.CT_SetupDiEnumDeviceInterfaces(deviceNumber);
+            usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredSize, 0);
             bufferSize = requiredSize;
-            status2 = usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredSize, bufferSize);
+            usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredSize, bufferSize);
 
             this.deviceNumber = deviceNumber;
             devicePath = usbDriver.DevicePathName;
@@ -226,10 +216,8 @@ namespace USB_HID
             usbDriver.CT_SetupDiEnumDeviceInterfaces(deviceNumber);
             bufferSize = 0;
             requiredSize = 0;
-            status1 = usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredSize, bufferSize);
-            status1 = 0;
-            status1 = usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredSize, bufferSize);
-            status1 = 0;
+            usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredSize, bufferSize);
+            usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredSize, bufferSize);
 
             status1 = usbDriver.CT_CreateFile(devicePath);
 
@@ -254,13 +242,13 @@ namespace USB_HID
             /**********
                   * Get Serial Number
                   ***********/
-            IntPtr x = Marshal.AllocHGlobal(126);
+            IntPtr serialBuffer = Marshal.AllocHGlobal(126);
 
-            bool serialRead = usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, x, 126);
+            bool serialRead = usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, serialBuffer, 126);
 
-            string temp = serialRead ? Marshal.PtrToStringAuto(x) : string.Empty;
-            Marshal.FreeHGlobal(x);
-            return temp;
+            string serial = serialRead ? Marshal.PtrToStringAuto(serialBuffer) : string.Empty;
+            Marshal.FreeHGlobal(serialBuffer);
+            return serial;
         }
 
         /// <summary>
@@ -275,41 +263,37 @@ namespace USB_HID
             usbDriver.CT_HidGuid();
             usbDriver.CT_SetupDiGetClassDevs();
             int status = -1;
-            int status1 = -1;
-            int status2 = -1;
             int deviceIndex = 0;
             int bufferSize = 0;
             int requiredSize = 0;
             while (status != 0)
             {
                 status = usbDriver.CT_SetupDiEnumDeviceInterfaces(deviceIndex);
-                status1 = usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredSize, 0);
+                usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredSize, 0);
                 bufferSize = requiredSize;
-                status2 = usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredSize, bufferSize);
-                string tempStr = VID + "&" + PID;
+                usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredSize, bufferSize);
+                string vidPid = VID + "&" + PID;
 
-                if (usbDriver.DevicePathName.IndexOf(tempStr) > 0)
+                if (usbDriver.DevicePathName.IndexOf(vidPid) > 0)
                 {
                     deviceNumber = deviceIndex;
                     devicePath = usbDriver.DevicePathName;
                     usbDriver.CT_SetupDiEnumDeviceInterfaces(deviceNumber);
                     bufferSize = 0;
                     requiredSize = 0;
-                    status1 = usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredSize, bufferSize);
-                    status1 = 0;
-                    status1 = usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredSize, bufferSize);
-                    status1 = 0;
+                    usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredSize, bufferSize);
+                    usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredSize, bufferSize);
 
-                    status1 = usbDriver.CT_CreateFile(devicePath);
+                    usbDriver.CT_CreateFile(devicePath);
                     /**********
                       * Get Serial Number
                       ***********/
-                    IntPtr x = Marshal.AllocHGlobal(126);
+                    IntPtr serialBuffer = Marshal.AllocHGlobal(126);
 
-                    bool serialRead = usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, x, 126);
+                    bool serialRead = usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, serialBuffer, 126);
 
-                    string readSerial = serialRead ? Marshal.PtrToStringAuto(x) : string.Empty;
-                    Marshal.FreeHGlobal(x);
+                    string readSerial = serialRead ? Marshal.PtrToStringAuto(serialBuffer) : string.Empty;
+                    Marshal.FreeHGlobal(serialBuffer);
                     Console.WriteLine(readSerial);
 
                     if (serialRead && readSerial == serial)
@@ -338,21 +322,19 @@ namespace USB_HID
             usbDriver.CT_HidGuid();
             usbDriver.CT_SetupDiGetClassDevs();
             int status = -1;
-            int status1 = -1;
-            int status2 = -1;
             int deviceIndex = 0;
             int bufferSize = 0;
             int requiredSize = 0;
             while (status != 0)
             {
                 status = usbDriver.CT_SetupDiEnumDeviceInterfaces(deviceIndex);
-                status1 = usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredSize, 0);
+                usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredSize, 0);
                 bufferSize = requiredSize;
-                status2 = usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredSize, bufferSize);
-                string tempStr = vendorID + "&" + productID;
+                usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredSize, bufferSize);
+                string vidPid = vendorID + "&" + productID;
 
                 Console.WriteLine("{0}", usbDriver.DevicePathName);
-                if (usbDriver.DevicePathName.IndexOf(tempStr) > 0)
+                if (usbDriver.DevicePathName.IndexOf(vidPid) > 0)
                 {
                     deviceNumber = deviceIndex;
                     devicePath = usbDriver.DevicePathName;
@@ -361,22 +343,20 @@ namespace USB_HID
                     usbDriver.CT_SetupDiEnumDeviceInterfaces(deviceNumber);
                     bufferSize = 0;
                     requiredSize = 0;
-                    status1 = usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredSize, bufferSize);
-                    status1 = 0;
-                    status1 = usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredSize, bufferSize);
-                    status1 = 0;
-                    status1 = usbDriver.CT_CreateFile(devicePath);
+                    usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredSize, bufferSize);
+                    usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredSize, bufferSize);
+                    usbDriver.CT_CreateFile(devicePath);
 
                     /**********
                      * Get Serial Number
                      ***********/
-                    IntPtr x = Marshal.AllocHGlobal(126);
+                    IntPtr serialBuffer = Marshal.AllocHGlobal(126);
 
-                    bool serialRead = usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, x, 126);
+                    bool serialRead = usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, serialBuffer, 126);
 
-                    string temp = serialRead ? Marshal.PtrToStringAuto(x) : string.Empty;
-                    Marshal.FreeHGlobal(x);
-                    Console.WriteLine(temp);
+                    string serial = serialRead ? Marshal.PtrToStringAuto(serialBuffer) : string.Empty;
+                    Marshal.FreeHGlobal(serialBuffer);
+                    Console.WriteLine(serial);
                     break;
                 }
                 deviceIndex++;
@@ -428,7 +408,7 @@ namespace USB_HID
                             }
                         }
                         int bytes_written = 0;
-                        status = ((usbDriver.CT_WriteFile(usbDriver.HidHandle, ref txBuf[0], txBuf.Length, ref bytes_written, 0) != 0) ? true : false);
+                        status = usbDriver.CT_WriteFile(usbDriver.HidHandle, ref txBuf[0], txBuf.Length, ref bytes_written, 0) != 0;
                         if (!status)
                         {
                             break;
@@ -491,7 +471,6 @@ namespace USB_HID
                     else
                     {
                         Console.WriteLine("cmd mismatch exp {0} rec {1}", recCmd, outData[1]);
-                        sendStatus = false;
                         Console.WriteLine("length mismatch exp {0} rec {1}", recLength, outData[2]);
                         sendStatus = false;
                     }
@@ -504,7 +483,7 @@ namespace USB_HID
 
             }
 
-            return (sendStatus == true) ? 1 : -1;
+            return sendStatus ? 1 : -1;
         }
 
         /// <summary>
@@ -542,7 +521,7 @@ namespace USB_HID
                 }
                 readPtr++;
                 // Ring of 10 slots: readPtr goes 0..9 and then wraps to 0.
-                if (readPtr > 9)
+                if (readPtr >= recMsgBuf.Length)
                 {
                     readPtr = 0;
                 }
@@ -556,27 +535,27 @@ namespace USB_HID
         }
 
         /// <summary>
-        /// Sends a 65-byte report filled with val after the zero report ID. Type 0 uses WriteFile
-        /// and any other type uses SetOutputReport. val goes up after each call and wraps after
+        /// Sends a 65-byte report filled with testReportValue after the zero report ID. Type 0 uses WriteFile
+        /// and any other type uses SetOutputReport. testReportValue goes up after each call and wraps after
         /// 255.
         /// </summary>
         public void testSendReport(uint type)
         {
-            Byte []txBuf = Enumerable.Repeat(val, TX_MAX_PKT_SZ).ToArray();
+            Byte []txBuf = Enumerable.Repeat(testReportValue, TX_MAX_PKT_SZ).ToArray();
             bool sent=false;
             int bytes_written=0;
             txBuf[0] = 0;
             if(type==0)
             {
-                sent = ((usbDriver.CT_WriteFile(usbDriver.HidHandle, ref txBuf[0], txBuf.Length, ref bytes_written, 0) != 0) ? true : false);
-                Console.WriteLine("writeFile {0} {1} {2}", val, sent, bytes_written);
+                sent = usbDriver.CT_WriteFile(usbDriver.HidHandle, ref txBuf[0], txBuf.Length, ref bytes_written, 0) != 0;
+                Console.WriteLine("writeFile {0} {1} {2}", testReportValue, sent, bytes_written);
             }
             else
             {
                 sent = usbDriver.CT_HidD_SetOutputReport(usbDriver.HidHandle, ref txBuf[0], txBuf.Length);
-                Console.WriteLine("setRpt {0} {1} {2}", val, sent, bytes_written);
+                Console.WriteLine("setRpt {0} {1} {2}", testReportValue, sent, bytes_written);
             }
-            val++;
+            testReportValue++;
         }
     }
 }
