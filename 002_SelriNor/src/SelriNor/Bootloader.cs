@@ -26,7 +26,7 @@ namespace SelriNor
         
         public Bootloader(ProgressUpdater func) : this()
         {
-            progressFunc = new ProgressUpdater(func);
+            progressFunc = func;
         }
 
         public Bootloader()
@@ -55,12 +55,10 @@ namespace SelriNor
                 device.devSerial = versions[4];
                 deviceList.Add(device);
             }
-
-            indexList = null;
         }
         public void setFlashCompleteCallback(FlashComplete func)
         {
-            flashCompleteFunc = new FlashComplete(func);
+            flashCompleteFunc = func;
         }
         public bool deviceChange()
         {
@@ -154,11 +152,11 @@ namespace SelriNor
 
             if (updateDevice.commandVersion == 1)
             {
-                updateDevice.usbDevice.sendRecieveHID(0x01, null, 0, 0x01, versionsArray, (ushort)versionsArray.Length);
+                updateDevice.usbDevice.sendRecieveHID((byte)Commands.V1_GET_VERSIONS, null, 0, (byte)Commands.V1_GET_VERSIONS, versionsArray, (ushort)versionsArray.Length);
             }
             else
             {
-                updateDevice.usbDevice.sendRecieveHID(0xF0, null, 0, 0xF0, versionsArray, (ushort)versionsArray.Length);
+                updateDevice.usbDevice.sendRecieveHID((byte)Commands.V2_GET_VERSIONS, null, 0, (byte)Commands.V2_GET_VERSIONS, versionsArray, (ushort)versionsArray.Length);
             }
             versions[0] = String.Format("{0:00}.{1:00}", versionsArray[0], versionsArray[1]);
             versions[1] = String.Format("{0:00}.{1:00}.{2:00}", versionsArray[2], versionsArray[3], versionsArray[4]);
@@ -168,11 +166,11 @@ namespace SelriNor
             byte[] serialNumberArray = new byte[16];
             if (updateDevice.commandVersion == 1)
             {
-                updateDevice.usbDevice.sendRecieveHID(0x0B, null, 0, 0x0C, serialNumberArray, (ushort)serialNumberArray.Length);
+                updateDevice.usbDevice.sendRecieveHID((byte)Commands.V1_GET_SERIAL_NUMBER, null, 0, (byte)Commands.V1_GET_SERIAL_NUMBER_REPLY, serialNumberArray, (ushort)serialNumberArray.Length);
             }
             else
             {
-                updateDevice.usbDevice.sendRecieveHID(0xF7, null, 0, 0xF8, serialNumberArray, (ushort)serialNumberArray.Length);
+                updateDevice.usbDevice.sendRecieveHID((byte)Commands.V2_GET_SERIAL_NUMBER, null, 0, (byte)Commands.V2_GET_SERIAL_NUMBER_REPLY, serialNumberArray, (ushort)serialNumberArray.Length);
             }
             versions[4] = String.Format("{0:X02}{1:X02}{2:X02}{3:X02}{4:X02}{5:X02}{6:X02}{7:X02}{8:X02}{9:X02}{10:X02}{11:X02}{12:X02}{13:X02}{14:X02}{15:X02}", serialNumberArray[0], serialNumberArray[1], serialNumberArray[2], serialNumberArray[3], serialNumberArray[4], serialNumberArray[5], serialNumberArray[6], serialNumberArray[7], serialNumberArray[8], serialNumberArray[9], serialNumberArray[10], serialNumberArray[11], serialNumberArray[12], serialNumberArray[13], serialNumberArray[14], serialNumberArray[15]);
 
@@ -185,10 +183,10 @@ namespace SelriNor
             uint btldrVersion;
             ushort commandVersion = 0;
 
-            err = updateDevice.usbDevice.sendRecieveHID(0xF0, null, 0, 0xF0, btldrVerArray, (ushort)btldrVerArray.Length);
+            err = updateDevice.usbDevice.sendRecieveHID((byte)Commands.V2_GET_VERSIONS, null, 0, (byte)Commands.V2_GET_VERSIONS, btldrVerArray, (ushort)btldrVerArray.Length);
             if (err == 0)
             {
-                err = updateDevice.usbDevice.sendRecieveHID(0x01, null, 0, 0x01, btldrVerArray, (ushort)btldrVerArray.Length);
+                err = updateDevice.usbDevice.sendRecieveHID((byte)Commands.V1_GET_VERSIONS, null, 0, (byte)Commands.V1_GET_VERSIONS, btldrVerArray, (ushort)btldrVerArray.Length);
             }
 
             btldrVersion = (uint)((btldrVerArray[2] << 16) + (btldrVerArray[3] << 8) + btldrVerArray[4]);
@@ -207,14 +205,14 @@ namespace SelriNor
         }
         public void updateParrallelDevices(string filePath, bool runAfterUpdate)
         {
-            ProgressUpdater pf;
+            ProgressUpdater progressHandler;
             if (progressFunc != null)
             {
-                pf = new ProgressUpdater(progressFunc);
+                progressHandler = progressFunc;
             }
             else
             {
-                pf = new ProgressUpdater(progressUpdate);
+                progressHandler = progressUpdate;
             }
             this.runAfterUpdate = runAfterUpdate;
             workerList = new List<BootloaderUpdateDevice>(deviceList.Count);
@@ -228,7 +226,7 @@ namespace SelriNor
                 worker.WorkerSupportsCancellation = true;
                 worker.DoWork += new DoWorkEventHandler(updateDevice.update);
                 worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(flashCompleted);
-                worker.ProgressChanged += new ProgressChangedEventHandler(pf);
+                worker.ProgressChanged += new ProgressChangedEventHandler(progressHandler);
 
                 worker.RunWorkerAsync(i);
 
@@ -307,11 +305,11 @@ namespace SelriNor
 
             if (deviceList[devNum].commandVersion == 1)
             {
-                deviceList[devNum].usbDevice.sendRecieveHID(0x06, null, 0, 0x06, runArray, 1);
+                deviceList[devNum].usbDevice.sendRecieveHID((byte)Commands.V1_RUN_APP, null, 0, (byte)Commands.V1_RUN_APP, runArray, 1);
             }
             else
             {
-                deviceList[devNum].usbDevice.sendRecieveHID(0xF3, null, 0, 0xF3, runArray, 1);
+                deviceList[devNum].usbDevice.sendRecieveHID((byte)Commands.V2_RUN_APP, null, 0, (byte)Commands.V2_RUN_APP, runArray, 1);
             }
             Console.WriteLine(string.Format("Run device {0}: {1}", devNum, runArray[0]));
         }
@@ -319,15 +317,13 @@ namespace SelriNor
         public string[] getFileInfo(Stream fileStream)
         {
             byte[] dataArray = new byte[64];
-            byte[] comparisonData = new byte[(62)];
-            byte[] startCommandCharacter = new byte[(62)];
 
             fileStream.Seek(0, SeekOrigin.Begin);
             int length = UpdateDevice.getNextLine(fileStream, dataArray);
             UpdateDevice.decryptLine(dataArray);
             fileStream.Seek(0, SeekOrigin.Begin);
 
-            if (dataArray[0x00] == 0x25 && length >= 3)
+            if (dataArray[0] == '%' && length >= 3)
             {
                 string firstLine = Encoding.Default.GetString(dataArray, 1, length - 1 - 2);
 

@@ -31,12 +31,11 @@ namespace SelriNor
             else
             {
                 BackgroundWorker worker = sender as BackgroundWorker;
-                byte[] sendData = new byte[2];
-                sendData[0] = (byte)deviceNumber;
-                sendData[1] = 0x00;
+                byte[] progressState = new byte[2];
+                progressState[0] = (byte)deviceNumber;
+                progressState[1] = 0x00;
 
                 int maxDataSize = device.usbDevice.getMaxDataSize();
-                int currentLocation = 0;
                 UInt32 actualChecksum = 0;
                 int sendCounter = 0;
                 Stopwatch stopWatch = new Stopwatch();
@@ -46,16 +45,15 @@ namespace SelriNor
                 stopWatch.Start();
                 byte[] sendArray = new byte[maxDataSize];
                 byte[] receiveArray = new byte[maxDataSize];
-                int location = currentLocation;
                 long length = fileStream.Length;
                 Console.WriteLine("file length {0}", fileStream.Length);
                 if (device.commandVersion == 1)
                 {
-                    device.usbDevice.sendRecieveHID(0x03, null, 0, 0x03, receiveArray, 1);
+                    device.usbDevice.sendRecieveHID((byte)Commands.V1_ERASE_CHIP, null, 0, (byte)Commands.V1_ERASE_CHIP, receiveArray, 1);
                 }
                 else
                 {
-                    device.usbDevice.sendRecieveHID(0xF1, null, 0, 0xF1, receiveArray, 1);
+                    device.usbDevice.sendRecieveHID((byte)Commands.V2_ERASE_CHIP, null, 0, (byte)Commands.V2_ERASE_CHIP, receiveArray, 1);
                 }
                 if (receiveArray[0] > 0)
                 {
@@ -66,8 +64,8 @@ namespace SelriNor
                 else
                 {
                     Console.WriteLine("Erased chip");
-                    fileStream.Seek(0, System.IO.SeekOrigin.Begin);
-                    worker.ReportProgress(0, sendData);
+                    fileStream.Seek(0, SeekOrigin.Begin);
+                    worker.ReportProgress(0, progressState);
                     int lineCounter = 0;
 
                     int retryCount = 0;
@@ -82,11 +80,11 @@ namespace SelriNor
                         int err;
                         if (device.commandVersion == 1)
                         {
-                            err = device.usbDevice.sendRecieveHID(0x04, sendArray, (ushort)sendLength, 0x08, receiveArray, 2);
+                            err = device.usbDevice.sendRecieveHID((byte)Commands.V1_FLASH_DATA, sendArray, (ushort)sendLength, (byte)Commands.V1_FLASH_DATA_RET, receiveArray, 2);
                         }
                         else
                         {
-                            err = device.usbDevice.sendRecieveHID(0xF2, sendArray, (ushort)sendLength, 0xF4, receiveArray, 2);
+                            err = device.usbDevice.sendRecieveHID((byte)Commands.V2_FLASH_DATA, sendArray, (ushort)sendLength, (byte)Commands.V2_FLASH_DATA_RET, receiveArray, 2);
                         }
                         if (err < 0)
                         {
@@ -95,7 +93,7 @@ namespace SelriNor
                             if (retryCount > 5)
                             {
                                 lastError = 5;
-                                worker.ReportProgress(-1, sendData);
+                                worker.ReportProgress(-1, progressState);
                                 return;
                             }
                             continue;
@@ -107,7 +105,7 @@ namespace SelriNor
 
                             lineCounter++;
                             sendCounter++;
-                            worker.ReportProgress((int)((double)(fileStream.Length - length) / (double)fileStream.Length * 100), sendData);
+                            worker.ReportProgress((int)((double)(fileStream.Length - length) / fileStream.Length * 100), progressState);
                         }
                     }
                     Console.WriteLine(lineCounter + " lines read");
@@ -120,7 +118,7 @@ namespace SelriNor
                     }
                     else
                     {
-                        worker.ReportProgress(100, sendData);
+                        worker.ReportProgress(100, progressState);
                     }
 
                     Console.WriteLine("Sent {0} messages", sendCounter);
@@ -188,11 +186,11 @@ namespace SelriNor
             byte[] run = new byte[1];
             if (device.commandVersion == 1)
             {
-                device.usbDevice.sendRecieveHID(0x06, null, 0, 0x06, run, 1);
+                device.usbDevice.sendRecieveHID((byte)Commands.V1_RUN_APP, null, 0, (byte)Commands.V1_RUN_APP, run, 1);
             }
             else
             {
-                device.usbDevice.sendRecieveHID(0xF3, null, 0, 0xF3, run, 1);
+                device.usbDevice.sendRecieveHID((byte)Commands.V2_RUN_APP, null, 0, (byte)Commands.V2_RUN_APP, run, 1);
             }
             Console.WriteLine("Jumped to application");
         }
