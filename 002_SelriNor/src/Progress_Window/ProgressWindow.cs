@@ -5,36 +5,36 @@ namespace Progress_Window
 {
     public class ProgressWindow
     {
-        Form f1;
+        Form form;
         ProgressBar bar = new ProgressBar();
         Button okBtn = new Button();
         Label centerTxt = new Label();
         long progressBarMax = 0;
         public ProgressWindow()
         {
-            f1 = new Form();
-            f1.ClientSize = new Size(300, 100);
-            f1.StartPosition = FormStartPosition.CenterScreen;
-            f1.Text = "Updating Firmware";
+            form = new Form();
+            form.ClientSize = new Size(300, 100);
+            form.StartPosition = FormStartPosition.CenterScreen;
+            form.Text = "Updating Firmware";
 
-            int width = (int)(f1.Width * 0.7);
-            int height = (int)(f1.Height * 0.2);
+            int width = (int)(form.Width * 0.7);
+            int height = (int)(form.Height * 0.2);
 
-            bar.Location = new Point((int)(f1.Width * 0.1), (int)(f1.Height * 0.4));
+            bar.Location = new Point((int)(form.Width * 0.1), (int)(form.Height * 0.4));
             bar.Size = new Size(width, height);
             bar.MarqueeAnimationSpeed = 10;
             bar.Maximum = 1000;
 
             centerTxt.Text = "Programming";
             centerTxt.Size = new Size(125, 25);
-            centerTxt.Font = new Font("Microsoft Sans Serif", 12, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
-            centerTxt.Location = new Point(f1.Width / 2 - centerTxt.Width / 2, 10);
+            centerTxt.Font = new Font("Microsoft Sans Serif", 12, FontStyle.Regular, GraphicsUnit.Point, 0);
+            centerTxt.Location = new Point(form.Width / 2 - centerTxt.Width / 2, 10);
 
-            f1.Controls.Add(bar);
-            f1.Controls.Add(centerTxt);
+            form.Controls.Add(bar);
+            form.Controls.Add(centerTxt);
 
-            f1.Visible = true;
-            f1.Update();
+            form.Visible = true;
+            form.Update();
         }
 
         public long getMax()
@@ -68,7 +68,7 @@ namespace Progress_Window
             }
             else
             {
-                float ratio = (float) (value / (float)progressBarMax);
+                float ratio = value / (float)progressBarMax;
                 int val = (int)(ratio * bar.Maximum);
 
                 if (val == 0 || val == 1)
@@ -85,20 +85,20 @@ namespace Progress_Window
 
         public void updateCenterString(string str)
         {
-            f1.Visible = false;
+            form.Visible = false;
             centerTxt.Text = str;
             centerTxt.Size = new Size(125, 25);
             Font oldFont = centerTxt.Font;
-            centerTxt.Font = new Font("Microsoft Sans Serif", 12, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+            centerTxt.Font = new Font("Microsoft Sans Serif", 12, FontStyle.Regular, GraphicsUnit.Point, 0);
             oldFont.Dispose();
-            centerTxt.Location = new Point(f1.Width / 2 - centerTxt.Width / 2, 10);
-            f1.Visible = true;
-            f1.Update();
+            centerTxt.Location = new Point(form.Width / 2 - centerTxt.Width / 2, 10);
+            form.Visible = true;
+            form.Update();
         }
 
         public void destroyProgressWindow()
         {
-            f1.Dispose();
+            form.Dispose();
         }
     }
 }
