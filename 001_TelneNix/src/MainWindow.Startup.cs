@@ -798,7 +798,7 @@ namespace TelneNix
             try
             {
                 WriteToLog("DIP screen next button is pressed.");
-                MappingScreenTrigger4( webCarDIP,  webRadioDIP);
+                MappingScreenTriggerFromCodes( webCarDIP,  webRadioDIP);
                 InitailButton1to4Color(themeColor);
                 InitialButton11to16Color(themeColor);
                 menu_Configbtn.Background = FillBackground(@"Resources\" + themeColor + @"\config-icon-hover.png");

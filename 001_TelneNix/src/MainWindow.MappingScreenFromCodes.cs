@@ -17,7 +17,7 @@ namespace TelneNix
         /// Fills the mapping screen for the given car and radio codes. Header and send-button state
         /// are set before the codes are checked, so they update even when the method returns early.
         /// </summary>
-        private void MappingScreenTrigger4(string car, string radio)
+        private void MappingScreenTriggerFromCodes(string car, string radio)
         {
             this.Cursor = Cursors.Wait;
             ShowMappingHeaders(radio, null);
