@@ -89,26 +89,24 @@ namespace USB_HID1
            driver.CT_HidGuid();
            driver.CT_SetupDiGetClassDevs();
 
-           int p1 = -1;
-           int p2 = -1;
-           int p3 = -1;
+           int status = -1;
 
            int MemberIndex = 0;
            int requiredLength = 0;
            int length = 0;
            // The loop stops after the first index for which CT_SetupDiEnumDeviceInterfaces returns
            // 0.
-           while (p1 != 0)
+           while (status != 0)
            {
-               p1 = driver.CT_SetupDiEnumDeviceInterfaces(MemberIndex);
+               status = driver.CT_SetupDiEnumDeviceInterfaces(MemberIndex);
 
                // Call SetupDiGetDeviceInterfaceDetail the 1st time to get the length
                // of the DeviceInterfaceDetailData buffer.
-               p2 = driver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredLength, 0);
+               driver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredLength, 0);
 
                // Call SetupDiGetDeviceInterfaceDetail again to get the DevicePath.
                length = requiredLength;
-               p3 = driver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredLength, length);
+               driver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredLength, length);
 
                //--== Check For Device Match ==--;
                string devIdentifiers = vid + "&" + pid;
@@ -118,11 +116,11 @@ namespace USB_HID1
                {
                    deviceList.Add(MemberIndex);
                    // Takes the text between the second and third '&'. For a path "a&b&c&d" the uid
-                   // is "c". uid_length holds the index of the third '&', not a length. With fewer
+                   // is "c". uid_end holds the index of the third '&'. With fewer
                    // than three '&' that index is -1 and Substring throws.
                    int uid_start = driver.DevicePathName.IndexOf('&', driver.DevicePathName.IndexOf('&') + 1) + 1;
-                   int uid_length = driver.DevicePathName.IndexOf('&', uid_start);
-                   deviceUid.Add(driver.DevicePathName.Substring(uid_start, uid_length - uid_start));
+                   int uid_end = driver.DevicePathName.IndexOf('&', uid_start);
+                   deviceUid.Add(driver.DevicePathName.Substring(uid_start, uid_end - uid_start));
                    deviceCount++;
                }
                MemberIndex++; //increment device index
@@ -151,26 +149,24 @@ namespace USB_HID1
            usbDriver.CT_HidGuid();
            usbDriver.CT_SetupDiGetClassDevs();
 
-           int p1 = -1;
-           int p2 = -1;
-           int p3 = -1;
+           int status = -1;
            int MemberIndex = 0;
            int requiredLength = 0;
            int length = 0;
            serialList.Clear();
            deviceNumberList.Clear();
 
-           while (p1 != 0)
+           while (status != 0)
            {
-               p1 = usbDriver.CT_SetupDiEnumDeviceInterfaces(MemberIndex);
+               status = usbDriver.CT_SetupDiEnumDeviceInterfaces(MemberIndex);
 
                // Call SetupDiGetDeviceInterfaceDetail the 1st time to get the length
                // of the DeviceInterfaceDetailData buffer.
-               p2 = usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredLength, 0);
+               usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredLength, 0);
 
                // Call SetupDiGetDeviceInterfaceDetail again to get the DevicePath.
                length = requiredLength;
-               p3 = usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredLength, length);
+               usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredLength, length);
 
                //--== Check For Device Match ==--;
 
@@ -187,15 +183,13 @@ namespace USB_HID1
 
                    length = 0;
                    requiredLength = 0;
-                   p2 = usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredLength, length);
-                   p2 = 0;
-                   p2 = usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredLength, length);
-                   p2 = 0;
-                   p2 = usbDriver.CT_CreateFile(devicePath);
+                   usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredLength, length);
+                   usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredLength, length);
+                   usbDriver.CT_CreateFile(devicePath);
 
                    // 126 bytes hold 63 UTF-16 characters including the terminator. PtrToStringAuto
                    // reads UTF-16 on Windows and stops at the first null.
-                   IntPtr buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(126);
+                   IntPtr buffer = Marshal.AllocHGlobal(126);
                    bool serialRead = usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, buffer, 126);
                    string str = serialRead ? Marshal.PtrToStringAuto(buffer) : string.Empty;
                    Marshal.FreeHGlobal(buffer);
@@ -223,16 +217,14 @@ namespace USB_HID1
            usbDriver.CT_HidGuid();
            usbDriver.CT_SetupDiGetClassDevs();
 
-           int p1 = -1;
-           int p2 = -1;
-           int p3 = -1;
+           int handle = -1;
            int requiredLength = 0;
            int length = 0;
 
-           p1 = usbDriver.CT_SetupDiEnumDeviceInterfaces(deviceNumber);
-           p2 = usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredLength, 0);
+           usbDriver.CT_SetupDiEnumDeviceInterfaces(deviceNumber);
+           usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredLength, 0);
            length = requiredLength;
-           p3 = usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredLength, length);
+           usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredLength, length);
 
            //--== Match Device ==--;
            this.deviceNumber = deviceNumber;
@@ -242,19 +234,17 @@ namespace USB_HID1
 
            length = 0;
            requiredLength = 0;
-           p2 = usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredLength, length);
-           p2 = 0;
-           p2 = usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredLength, length);
-           p2 = 0;
-           p2 = usbDriver.CT_CreateFile(devicePath);
-           if (p2 != -1)
+           usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredLength, length);
+           usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredLength, length);
+           handle = usbDriver.CT_CreateFile(devicePath);
+           if (handle != -1)
            {
                int uid_start = devicePath.IndexOf('&', devicePath.IndexOf('&') + 1) + 1;
-               int uid_length = devicePath.IndexOf('&', uid_start);
-               uid = devicePath.Substring(uid_start, uid_length - uid_start);
+               int uid_end = devicePath.IndexOf('&', uid_start);
+               uid = devicePath.Substring(uid_start, uid_end - uid_start);
            }
            // The state is true only when CT_CreateFile opened the interface.
-           this.setConnectionState(p2 != -1);
+           this.setConnectionState(handle != -1);
 
            return deviceState;
        }
@@ -264,7 +254,7 @@ namespace USB_HID1
        /// </summary>
        public string getSerialNumber()
        {
-           IntPtr buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(126);
+           IntPtr buffer = Marshal.AllocHGlobal(126);
            bool serialRead = usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, buffer, 126);
            string str = serialRead ? Marshal.PtrToStringAuto(buffer) : string.Empty;
            Marshal.FreeHGlobal(buffer);
@@ -280,24 +270,22 @@ namespace USB_HID1
            usbDriver.CT_HidGuid();
            usbDriver.CT_SetupDiGetClassDevs();
 
-           int p1 = -1;
-           int p2 = -1;
-           int p3 = -1;
+           int status = -1;
            int MemberIndex = 0;
            int requiredLength = 0;
            int length = 0;
 
-           while (p1 != 0)
+           while (status != 0)
            {
-               p1 = usbDriver.CT_SetupDiEnumDeviceInterfaces(MemberIndex);
+               status = usbDriver.CT_SetupDiEnumDeviceInterfaces(MemberIndex);
 
                // Call SetupDiGetDeviceInterfaceDetail the 1st time to get the length
                // of the DeviceInterfaceDetailData buffer.
-               p2 = usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredLength, 0);
+               usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredLength, 0);
 
                // Call SetupDiGetDeviceInterfaceDetail again to get the DevicePath.
                length = requiredLength;
-               p3 = usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredLength, length);
+               usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredLength, length);
 
                //--== Check For Device Match ==--;
                string devIdentifiers = VID + "&" + PID;
@@ -311,13 +299,11 @@ namespace USB_HID1
 
                    length = 0;
                    requiredLength = 0;
-                   p2 = usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredLength, length);
-                   p2 = 0;
-                   p2 = usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredLength, length);
-                   p2 = 0;
-                   p2 = usbDriver.CT_CreateFile(devicePath);
+                   usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredLength, length);
+                   usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredLength, length);
+                   usbDriver.CT_CreateFile(devicePath);
 
-                   IntPtr buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(126);
+                   IntPtr buffer = Marshal.AllocHGlobal(126);
                    bool serialRead = usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, buffer, 126);
                    string str = serialRead ? Marshal.PtrToStringAuto(buffer) : string.Empty;
                    Marshal.FreeHGlobal(buffer);
@@ -352,25 +338,23 @@ namespace USB_HID1
 
            bool MyDeviceDetected = false;
            //initialize error check
-           int p1 = -1;
-           int p2 = -1;
-           int p3 = -1;
+           int status = -1;
 
            int MemberIndex = 0;
            int requiredLength = 0;
            int length = 0;
 
-           while (p1 != 0)
+           while (status != 0)
            {
-               p1 = usbDriver.CT_SetupDiEnumDeviceInterfaces(MemberIndex);
+               status = usbDriver.CT_SetupDiEnumDeviceInterfaces(MemberIndex);
 
                // Call SetupDiGetDeviceInterfaceDetail the 1st time to get the length
                // of the DeviceInterfaceDetailData buffer.
-               p2 = usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredLength, 0);
+               usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredLength, 0);
 
                // Call SetupDiGetDeviceInterfaceDetail again to get the DevicePath.
                length = requiredLength;
-               p3 = usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredLength, length);
+               usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredLength, length);
 
                //--== Check For Device Match ==--;
                string devIdentifiers = vendorID + "&" + productID;
@@ -385,14 +369,11 @@ namespace USB_HID1
 
                    length = 0;
                    requiredLength = 0;
-                   p2 = usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredLength, length);
-                   p2 = 0;
-                   p2 = usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredLength, length);
-                   p2 = 0;
-                   p2 = usbDriver.CT_CreateFile(devicePath);
+                   usbDriver.CT_SetupDiGetDeviceInterfaceDetail(ref requiredLength, length);
+                   usbDriver.CT_SetupDiGetDeviceInterfaceDetailx(ref requiredLength, length);
+                   usbDriver.CT_CreateFile(devicePath);
 
-                   byte[] serialNumberBuffer = new byte[20];
-                   IntPtr buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(126);
+                   IntPtr buffer = Marshal.AllocHGlobal(126);
                    bool serialRead = usbDriver.CT__HidD_GetSerialNumberString(usbDriver.HidHandle, buffer, 126);
 
                    string str = serialRead ? Marshal.PtrToStringAuto(buffer) : string.Empty;
@@ -404,7 +385,7 @@ namespace USB_HID1
                }
                MemberIndex++; //increment device index
            }
-           Console.WriteLine("Device Found: " + MyDeviceDetected + " Device State: " + deviceState + " Result " + p1 + " Dev Number " + deviceNumber);
+           Console.WriteLine("Device Found: " + MyDeviceDetected + " Device State: " + deviceState + " Result " + status + " Dev Number " + deviceNumber);
            setConnectionState(MyDeviceDetected);
            return deviceState;
        }
@@ -455,9 +436,8 @@ namespace USB_HID1
                        }
 
                        int tmpNumberOfBytesWritten = 0;
-                       var hidHandle = usbDriver.HidHandle;
                        // A failed chunk ends the write, so the return value is false.
-                       bUSBWriteFileState = usbDriver.CT_WriteFile(hidHandle, ref buffer[0], buffer.Length, ref tmpNumberOfBytesWritten, 0) != 0;
+                       bUSBWriteFileState = usbDriver.CT_WriteFile(usbDriver.HidHandle, ref buffer[0], buffer.Length, ref tmpNumberOfBytesWritten, 0) != 0;
                        if (!bUSBWriteFileState)
                            break;
                    }
@@ -530,7 +510,6 @@ namespace USB_HID1
                     else
                     {
                         Console.WriteLine("cmd mismatch exp {0} rec {1}", recCmd, sendReport[1]);
-                        bReturnValue = false;
                         Console.WriteLine("length mismatch exp {0} rec {1}", recLength, sendReport[2]);
                         bReturnValue = false;
                     }
@@ -541,7 +520,7 @@ namespace USB_HID1
                     bReturnValue = false;
                 }
             }
-            return bReturnValue == true ? 1 : -1;
+            return bReturnValue ? 1 : -1;
         }
    }
 }
