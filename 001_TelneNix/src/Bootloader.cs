@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
 using System.Diagnostics;
 using USB_HID1;
 
@@ -31,7 +29,6 @@ namespace TelneNix
 
 		private bool runAfterUpdate = false;
 
-		BootloaderUpdateDevice BootloaderUpdateDev = new BootloaderUpdateDevice();
 		USBHID usbConn;
 		BootloaderDevice BootloaderDev;
 		Stream fileStream = null;
@@ -42,7 +39,7 @@ namespace TelneNix
 		/// The chained constructor runs device detection first, then stores the callback.
 		/// </summary>
 		public Bootloader (ProgressUpdater func) :this () {
-            this.progressFunc = new ProgressUpdater(func);
+            this.progressFunc = func;
         }
 
 		/// <summary>
@@ -81,11 +78,11 @@ namespace TelneNix
 		}
         public void setFlashCompleteCallback(FlashComplete func)
         {
-            this.flashCompleteFunc = new FlashComplete(func);
+            this.flashCompleteFunc = func;
         }
         public void setFlashProgressCallback(ProgressUpdater func)
         {
-            this.progressFunc = new ProgressUpdater(func);
+            this.progressFunc = func;
         }
 
         public bool isDeviceConnected() {
@@ -111,11 +108,11 @@ namespace TelneNix
 
             if (this.progressFunc != null)
             {
-                progressFunc = new ProgressUpdater(this.progressFunc);
+                progressFunc = this.progressFunc;
             }
             else
             {
-                progressFunc = new ProgressUpdater(progressUpdate);
+                progressFunc = progressUpdate;
             }
 
 
@@ -153,7 +150,6 @@ namespace TelneNix
                 this.lastError = 3;
             }
 
-            int lastError = this.lastError;
 
 
             System.Console.WriteLine("Dev " + devNum + " done. Status " + lastError);
@@ -166,7 +162,6 @@ namespace TelneNix
 			{
 
 
-                String[] fileInfo = new String[5];
 
                 if (runAfterUpdate)
 				{
@@ -199,11 +194,11 @@ namespace TelneNix
 			StartBackgroundWorkerThread();
 			if (BootloaderDev.commandVersion == 1)
 			{
-				sendReceive(6, null, 0, returnData);
+				sendReceive((int)Commands.V1_RUN_APP, null, 0, returnData);
 			}
 			else
 			{
-				sendReceive(243, null, 0, returnData);
+				sendReceive((int)Commands.V2_RUN_APP, null, 0, returnData);
 			}
 
 			System.Console.WriteLine(String.Format("Run device {0}", returnData[2]));
@@ -253,8 +248,6 @@ namespace TelneNix
 		{
 
 			byte[] infoData = new byte[64];
-			byte[] data = new byte[62];
-			byte[] IVar = new byte[62];
 
 
 
@@ -438,8 +431,6 @@ namespace TelneNix
 
             progressParam[0] = 0; progressParam[1] = 0;
 
-            int nullArray = 0;
-            int ret;
 
             int linecount = 0;
             int repeatcount = 0;
@@ -456,7 +447,6 @@ namespace TelneNix
             byte[] writebuff = new byte[64];
 
 
-            ret = nullArray;
             fileLength = fileStream.Length;
             System.Console.WriteLine("FirmwareUpdate: file length {0}", fileStream.Length);
 
@@ -467,16 +457,16 @@ namespace TelneNix
             {
                 // The erase is given 5000 ms instead of the default 500 ms.
                 StartBackgroundWorkerThread(5000);
-                sendReceive(3, null, 0, returnData);
+                sendReceive((int)Commands.V1_ERASE_CHIP, null, 0, returnData);
             }
             else
             {
                 StartBackgroundWorkerThread(5000);		// allow 5 seconds for chip erase.
-                sendReceive(241, null, 0, returnData);
+                sendReceive((int)Commands.V2_ERASE_CHIP, null, 0, returnData);
             }
 
-            // Erase succeeds only when reply byte 0 is 241 and byte 2 is 0.
-            if ((returnData[0] == 241) && (returnData[2] == 0))
+            // Erase succeeds only when reply byte 0 is V2_ERASE_CHIP (241) and byte 2 is 0.
+            if ((returnData[0] == (int)Commands.V2_ERASE_CHIP) && (returnData[2] == 0))
             {
                 System.Console.WriteLine("FirmwareUpdate: Erased chip : {0} {1}", returnData[1], returnData[2]);
             }
@@ -495,7 +485,6 @@ namespace TelneNix
             int lineLength = 0;
             while (fileLength > 0)
             {
-                int packetSent = 0;
 
                 // A non-zero retryCount resends the same writebuff without reading a new line, so
                 // the file position stays on the failed line.
@@ -516,12 +505,12 @@ namespace TelneNix
                 if (BootloaderDev.commandVersion == 1)
                 {
                     StartBackgroundWorkerThread();
-                    sendReceive(4, writebuff, (ushort)lineLength, returnData);
+                    sendReceive((int)Commands.V1_FLASH_DATA, writebuff, (ushort)lineLength, returnData);
                 }
                 else
                 {
                     StartBackgroundWorkerThread();
-                    sendReceive(242, writebuff, (ushort)lineLength, returnData);
+                    sendReceive((int)Commands.V2_FLASH_DATA, writebuff, (ushort)lineLength, returnData);
                 }
 
                 if (returnData[2] != 1 || returnData[3] != 0)
@@ -549,7 +538,7 @@ namespace TelneNix
 
                 // Progress is the share of bytes sent so far. For a 1000-byte file with 250 bytes
                 // sent, this reports 25.
-                worker.ReportProgress((int)((double)(fileStream.Length - fileLength) / (double)fileStream.Length * 100d), progressParam);
+                worker.ReportProgress((int)((double)(fileStream.Length - fileLength) / fileStream.Length * 100d), progressParam);
 
 
             }	// end line loop
@@ -645,103 +634,5 @@ namespace TelneNix
 			return lastError;
 		}
 
-	}
-	public class ComboBoxBinder
-	{
-		private List<ComboBox> _comboBoxList = new List<ComboBox>();
-
-		List<object> _radioButtons;
-		Dictionary<ComboBox, object> _oldItems = new Dictionary<ComboBox, object>();
-
-		object oldRadioFunction;
-		public ComboBoxBinder()
-		{
-			_radioButtons = new List<object>();
-			oldRadioFunction = new object();
-		}
-		~ComboBoxBinder()
-		{
-			_radioButtons = null;
-			oldRadioFunction = null;
-		}
-		/// <summary>
-		/// Adds a combobox to the list of stuff to control.
-		/// </summary>
-		/// <param name = "comboBoxes">comboboxes.</param>
-		public void Add(params ComboBox[] comboBoxes)
-		{
-			_comboBoxList.AddRange(comboBoxes);
-
-			comboBoxes.ToList().ForEach(box => box.SelectionChanged += box_SelectionChanged_1);
-		}
-		public void RemoveEvents(params ComboBox[] comboBoxes)
-		{
-		}
-
-		protected void box_DropDownOpened(object sender, System.EventArgs e)
-		{
-			ComboBox box = (ComboBox)sender;
-			
-			if (box.SelectedItem != null)
-			{
-				oldRadioFunction = box.SelectedItem;
-			}
-		}
-		/// <summary>
-		/// Index 0 and -1 are exempt, so any number of boxes may sit at index 0. A clash is a
-		/// matching item reference or a matching index in another box. Setting the trigger back to
-		/// 0 raises this event again, and that second call returns early.
-		/// </summary>
-		protected void box_SelectionChanged_1(object sender, System.EventArgs e)
-		{
-			ComboBox trigger = (ComboBox)sender;
-			object item = trigger.SelectedItem;
-			int index = trigger.SelectedIndex;
-
-			if (trigger.SelectedIndex == 0 | trigger.SelectedIndex == -1) { return; }
-
-			_comboBoxList.ForEach(
-				
-				box => {
- if (box != trigger)
- {
-	if (item == box.SelectedItem || index == box.SelectedIndex)
-	{
-	 MessageBox.Show("The radio function has already been selected.");
-	 trigger.SelectedIndex = 0;
-	}
-
-				}
-			});
-		}
-		/// <summary>
-		/// Keeps each box's previous choice in _oldItems. The previous choice goes back into the
-		/// other boxes' item lists and the new one is removed from them, so no two boxes can offer
-		/// the same chosen item.
-		/// </summary>
-		protected void ComboBox_SelectionChanged(object sender, System.EventArgs e)
-		{
-			ComboBox trigger = (ComboBox)sender;
-			object item = trigger.SelectedItem;
-			object olditem = null;
-			if (_oldItems.ContainsKey(trigger)) olditem = _oldItems[trigger];
-
-
-
-			_comboBoxList.ForEach(box =>
-			{
-				if (box != trigger)
-				{
-					if (olditem != null)
-					{
-						box.Items.Add(olditem);
-					}
-					box.Items.Remove(item);
-				}
-			});
-
-			_oldItems[trigger] = item;
-
-		}
 	}
 }
