@@ -46,7 +46,6 @@ namespace TelneNix
 
 
             int numBytes = device.usbDevice.getMaxDataSize();
-            int lineNum = 0;
             int verifyCheckSum = 0;
             int numMessages = 0;
 
@@ -59,20 +58,19 @@ namespace TelneNix
 
             long remainingLength;
             byte[] data = new byte[numBytes];
-            byte[] recieveData = new byte[numBytes];
+            byte[] receiveData = new byte[numBytes];
 
-            int state = lineNum;
             remainingLength = fileStream.Length;
             Console.WriteLine("file length {0}", fileStream.Length);
             int returnVal=0; 
             //First, erase the chip
             if (device.commandVersion == 1)
             {
-                returnVal = device.usbDevice.sendRecieveHID(0x03, null, 0, 0x03, recieveData, 1);
+                returnVal = device.usbDevice.sendRecieveHID((byte)Commands.V1_ERASE_CHIP, null, 0, (byte)Commands.V1_ERASE_CHIP, receiveData, 1);
             }
             else
             {
-                returnVal = device.usbDevice.sendRecieveHID(0xF1, null, 0, 0xF1, recieveData, 1);
+                returnVal = device.usbDevice.sendRecieveHID((byte)Commands.V2_ERASE_CHIP, null, 0, (byte)Commands.V2_ERASE_CHIP, receiveData, 1);
             }
             if (returnVal != 1)
             {
@@ -92,12 +90,12 @@ namespace TelneNix
 
             //Proceed to flash the chip
 
-            worker.ReportProgress(0, (object)reportBuffer);
+            worker.ReportProgress(0, reportBuffer);
 
             
             int lines = 0;
             int failCount = 0;
-            int gotNextLine = 0;
+            int lineLength = 0;
             while (remainingLength > 0)
             {
                 returnVal = 0;
@@ -105,29 +103,29 @@ namespace TelneNix
                 // one.
                 if (failCount == 0)
                 {
-                    gotNextLine = getNextLine(fileStream, data);
+                    lineLength = getNextLine(fileStream, data);
                     // Zero means the stream ended before a terminator was found, and -1 means the
                     // line did not fit in the buffer; both stop the update.
-                    if (gotNextLine <= 0)
+                    if (lineLength <= 0)
                     {
                         Console.WriteLine("Failed to read firmware line");
                         lastError = 3;
-                        worker.ReportProgress(-1, (object)reportBuffer);
+                        worker.ReportProgress(-1, reportBuffer);
                         return;
                     }
                 }
 
                 if (device.commandVersion == 1)
                 {
-                    returnVal = device.usbDevice.sendRecieveHID(0x04, data, (ushort)gotNextLine, 8, recieveData, 2);
+                    returnVal = device.usbDevice.sendRecieveHID((byte)Commands.V1_FLASH_DATA, data, (ushort)lineLength, (byte)Commands.V1_FLASH_DATA_RET, receiveData, 2);
                 }
                 else
                 {
-                    returnVal = device.usbDevice.sendRecieveHID(0xF2, data, (ushort)gotNextLine, 0xF4, recieveData, 2);
+                    returnVal = device.usbDevice.sendRecieveHID((byte)Commands.V2_FLASH_DATA, data, (ushort)lineLength, (byte)Commands.V2_FLASH_DATA_RET, receiveData, 2);
                 }
-                Console.WriteLine(" flash data : {0} and {1} ", recieveData[0], recieveData[1]);
+                Console.WriteLine(" flash data : {0} and {1} ", receiveData[0], receiveData[1]);
                 // A write counts as failed when the HID call fails or the reply is not 1, 0.
-                if (returnVal != 1 || recieveData[0] != 1 || recieveData[1] != 0)
+                if (returnVal != 1 || receiveData[0] != 1 || receiveData[1] != 0)
                 {
                     failCount++;
                     Console.WriteLine("Failed to write flash data " + failCount);
@@ -135,36 +133,36 @@ namespace TelneNix
                     if(failCount > 5)
                     {
                         lastError = 5;
-                        worker.ReportProgress(-1, (object)reportBuffer);
+                        worker.ReportProgress(-1, reportBuffer);
                         return;
                     }
                 }
                 else
                 {
                     failCount = 0;
-                    remainingLength -= gotNextLine;
+                    remainingLength -= lineLength;
                     lines++;
                     numMessages++;
                     // Percentage of file bytes sent. For example, 2500 of 10000 bytes reports 25.
                     // Failures report -1.
-                    worker.ReportProgress((int)((double)(fileStream.Length - remainingLength) / (double)fileStream.Length * 100.0), (object)reportBuffer);
+                    worker.ReportProgress((int)((double)(fileStream.Length - remainingLength) / fileStream.Length * 100.0), reportBuffer);
                 }
 
             }
 
             Console.WriteLine(lines + " lines read");
 
-            if (recieveData[0] == 0)
+            if (receiveData[0] == 0)
             {
                 Console.WriteLine("Failed to write flash");
                 lastError = 3;
             }
             else
             {
-                worker.ReportProgress(100, (object)reportBuffer);
+                worker.ReportProgress(100, reportBuffer);
                 Console.WriteLine("Sent {0} messages", numMessages);
                 //Determine verify checksum
-                long checkRead = ((recieveData[1] << 24) + (recieveData[2] << 16) + (recieveData[3] << 8) + recieveData[4]);
+                long checkRead = ((receiveData[1] << 24) + (receiveData[2] << 16) + (receiveData[3] << 8) + receiveData[4]);
                 if (checkRead != verifyCheckSum)
                 {
                     lastError = 4;
@@ -235,7 +233,7 @@ namespace TelneNix
             {
                 // Changes the array in place and returns the same array. For example, 0x20 at
                 // index 2 becomes 0x20 - 0x10 - 2 = 0x0E.
-                line[i] = (byte)(((byte)(line[i] - 0x10 - i - (j % 0x6B))));
+                line[i] = (byte)(line[i] - 0x10 - i - (j % 0x6B));
             }
             return line;
         }
