@@ -270,7 +270,7 @@ namespace SwiProLib
                 {
                     switch (readbuffer[1])
                     {
-                        case 0x23:
+                        case (byte)MsgTypes.USB_MSG_LEARN_MODE:
                             if (readbuffer[3] != 0)
                             {
                                 learnCommand = 1;
@@ -295,7 +295,7 @@ namespace SwiProLib
                                 MessageBox.Show("end");
                             }
                             break;
-                        case 0x24:
+                        case (byte)MsgTypes.USB_MSG_LEARN_MODE_REPLY:
                             if (readbuffer[3] != 0)
                             {
                                 learnCommand = 1;
@@ -325,7 +325,7 @@ namespace SwiProLib
                     }
                 }
 
-                if (!((readbuffer[1] == 0x23) && (readbuffer[4] != 0)))
+                if (!((readbuffer[1] == (byte)MsgTypes.USB_MSG_LEARN_MODE) && (readbuffer[4] != 0)))
                     break;
             }
         }
@@ -348,7 +348,7 @@ namespace SwiProLib
                 {
                     switch (readbuffer[1])
                     {
-                        case 0x23:                            
+                        case (byte)MsgTypes.USB_MSG_LEARN_MODE:                            
                             if(readbuffer[3] != 0)
                             {
                                 learnCommand = 1;
@@ -370,7 +370,7 @@ namespace SwiProLib
                                 Console.WriteLine("Finished manual programming mode");
                             }                      
                             break;
-                        case 0x24:                            
+                        case (byte)MsgTypes.USB_MSG_LEARN_MODE_REPLY:                            
                             if(readbuffer[3] != 0)
                             {
                                 learnCommand = 1;
@@ -457,7 +457,7 @@ namespace SwiProLib
                 return (String)Application.Current.Resources["txt_None"];
 
             byte[] ubufferRec = new byte[64];
-            sendReceive(0x01, null, 0, ubufferRec);           
+            sendReceive((int)MsgTypes.USB_MSG_GET_PRODUCT_NAME, null, 0, ubufferRec);           
 
 
             // Payload bytes 2 to 9 hold the name. The regex keeps only the first run of letters,
@@ -478,7 +478,7 @@ namespace SwiProLib
                 return "0.0";
 
             byte[] ubufferRec = new byte[64];
-            sendReceive(0x03, null, 0, ubufferRec);
+            sendReceive((int)MsgTypes.USB_MSG_GET_PRODUCT_VERSION, null, 0, ubufferRec);
 
 
             string verString = "";
@@ -498,17 +498,17 @@ namespace SwiProLib
                 return null;
 
             byte[] ubufferRec = new byte[64];
-            sendReceive(0x05, null, 0, ubufferRec);
-            String[] fwLog = new String[2];
+            sendReceive((int)MsgTypes.USB_MSG_GET_BOOTLOADER_VERSIONS, null, 0, ubufferRec);
+            String[] versions = new String[2];
 
             if (ubufferRec[2] > 1)
-                fwLog[0] = ubufferRec[2].ToString();
+                versions[0] = ubufferRec[2].ToString();
             else
-                fwLog[0] = ubufferRec[2].ToString("D2") + "." + ubufferRec[3].ToString("D2") + "." + ubufferRec[4].ToString("D2");
+                versions[0] = ubufferRec[2].ToString("D2") + "." + ubufferRec[3].ToString("D2") + "." + ubufferRec[4].ToString("D2");
             // The second entry is taken from payload byte 5 as a plain number.
-            fwLog[1] = ubufferRec[5].ToString();
+            versions[1] = ubufferRec[5].ToString();
 
-            return fwLog;
+            return versions;
         }
         public String getUserMemory()
         {
@@ -517,7 +517,7 @@ namespace SwiProLib
 
             byte[] ubufferRec = new byte[64];
 
-            sendReceive(0x2D, null, 0, ubufferRec);
+            sendReceive((int)MsgTypes.USB_MSG_GET_USER_MEM, null, 0, ubufferRec);
 
             Int32 length = 0;
             // Scans the 32 bytes from 2 to 33. Erased (0xFF) and zero bytes are not counted.
@@ -548,7 +548,7 @@ namespace SwiProLib
 
             // The whole array is sent as the payload. The return value is the device's status
             // byte, or 1 when disconnected.
-            sendReceive(0x2F, ubufferSend, i, ubufferRec);
+            sendReceive((int)MsgTypes.USB_MSG_SET_USER_MEM, ubufferSend, i, ubufferRec);
 
             return ubufferRec[2];
 
@@ -559,7 +559,7 @@ namespace SwiProLib
                 return 0;
 
             byte[] ubufferRec = new byte[64];
-            sendReceive(0x07, null, 0, ubufferRec);
+            sendReceive((int)MsgTypes.USB_MSG_UMS_GET_VEH_CFG, null, 0, ubufferRec);
 
             return ubufferRec[2];
 
@@ -572,7 +572,7 @@ namespace SwiProLib
             byte[] ubufferRec = new byte[64];
             byte[] ubufferSend = new byte[64];
             ubufferSend[0] = vehCfg;
-            sendReceive(0x09, ubufferSend, 1, ubufferRec);
+            sendReceive((int)MsgTypes.USB_MSG_UMS_SET_VEH_CFG, ubufferSend, 1, ubufferRec);
             return ubufferRec[2];
 
         }
@@ -582,7 +582,7 @@ namespace SwiProLib
                 return 255;
 
             byte[] ubufferRec = new byte[64];
-            sendReceive(0x0B, null, 0, ubufferRec);
+            sendReceive((int)MsgTypes.USB_MSG_UMS_GET_RADIO_CFG, null, 0, ubufferRec);
             return ubufferRec[2];
         }
         public byte UMS_setRadioConfig(byte radioCfg)
@@ -594,7 +594,7 @@ namespace SwiProLib
             byte[] ubufferSend = new byte[64];
 
             ubufferSend[0] = radioCfg;
-            sendReceive(0x0D, ubufferSend, 1, ubufferRec);
+            sendReceive((int)MsgTypes.USB_MSG_UMS_SET_RADIO_CFG, ubufferSend, 1, ubufferRec);
             return ubufferRec[2];
 
         }
@@ -604,7 +604,7 @@ namespace SwiProLib
                 return;
 
             byte[] ubufferRec = new byte[64];
-            sendReceive(0x0F, null, 0, ubufferRec);
+            sendReceive((int)MsgTypes.USB_MSG_LMS_GET_ANALOG_VALUES, null, 0, ubufferRec);
             for (byte a = 0; a < 62; a++)
             {
                 table[a] = ubufferRec[a + 2];
@@ -613,7 +613,7 @@ namespace SwiProLib
             // length byte sets how many more bytes follow. The worker ends after each stored
             // reply, so it is started again to read this one.
             StartBackgroundWorkerThread();
-            sendReceive(0x00, null, 0, ubufferRec);
+            sendReceive((int)MsgTypes.USB_MSG_RSVD, null, 0, ubufferRec);
             // The table must hold 62 bytes plus the second reply's length.
             for (byte a = 0; a < ubufferRec[1]; a++)
             {
@@ -645,7 +645,7 @@ namespace SwiProLib
 
             byte[] ubufferRec = new byte[64];
 
-            sendReceive(0x13, null, 0, ubufferRec);
+            sendReceive((int)MsgTypes.USB_MSG_AMS_GET_REMAP_TABLE, null, 0, ubufferRec);
             // Payload bytes 2 to 17 are functions and 18 to 33 are press types. Both arrays need
             // at least 16 entries.
             for (byte a = 0; a < 16; a++)
@@ -676,7 +676,7 @@ namespace SwiProLib
                 ubufferSend[a + 16] = pressType[a];
             }
             // 0x20 = 16 function bytes followed by 16 press-type bytes.
-            sendReceive(0x15, ubufferSend, 0x20, ubufferRec);
+            sendReceive((int)MsgTypes.USB_MSG_AMS_SET_REMAP_TABLE, ubufferSend, 0x20, ubufferRec);
             return ubufferRec[2];
 
         }
@@ -687,7 +687,7 @@ namespace SwiProLib
 
             byte[] ubufferRec = new byte[64];
 
-            sendReceive(0x17, null, 0, ubufferRec);
+            sendReceive((int)MsgTypes.USB_MSG_AMS_GET_LONG_PRESS_DELAY, null, 0, ubufferRec);
 
             // Read low byte first. For example, bytes 0xE8, 0x03 give 1000.
             thresholdDelay = (UInt16)((ubufferRec[3] << 8) + ubufferRec[2]);
@@ -710,7 +710,7 @@ namespace SwiProLib
             ubufferSend[2] = (byte)((repeatDelay & 0xff00) >> 8);
             ubufferSend[3] = (byte)(repeatDelay & 0x00ff);
 
-            sendReceive(0x19, ubufferSend, 4, ubufferRec);
+            sendReceive((int)MsgTypes.USB_MSG_AMS_SET_LONG_PRESS_DELAY, ubufferSend, 4, ubufferRec);
 
         }
         public byte AMS_getVehicleSwitches()
@@ -722,7 +722,7 @@ namespace SwiProLib
 
             byte[] ubufferRec = new byte[64];
 
-            sendReceive(0x1B, null, 0, ubufferRec);
+            sendReceive((int)MsgTypes.USB_MSG_AMS_GET_VEHICLE_SWITCHES, null, 0, ubufferRec);
             return ubufferRec[2];
 
         }
@@ -734,7 +734,7 @@ namespace SwiProLib
 
             byte[] ubufferRec = new byte[64];
 
-            sendReceive(0x1D, null, 0, ubufferRec);
+            sendReceive((int)MsgTypes.USB_MSG_AMS_GET_RADIO_SWITCHES, null, 0, ubufferRec);
             return ubufferRec[2];
 
         }
@@ -745,7 +745,7 @@ namespace SwiProLib
 
             byte[] ubufferRec = new byte[64];
 
-            sendReceive(0x1F, null, 0, ubufferRec);
+            sendReceive((int)MsgTypes.USB_MSG_GET_AVAILABLE_OE_SWC_BTNS, null, 0, ubufferRec);
             // Payload bytes 2 to 32 fill oeSwc and 33 to 63 fill oeSwcRadio. Both arrays need 31
             // entries.
             for (byte a = 0; a < 31; a++)
@@ -765,7 +765,7 @@ namespace SwiProLib
 
             byte[] ubufferRec = new byte[64];
 
-            sendReceive(0x21, null, 0, ubufferRec);
+            sendReceive((int)MsgTypes.USB_MSG_GET_CURRENT_DIP_SWITCHES, null, 0, ubufferRec);
             vehicleSwitches = ubufferRec[2];
             radioSwitches = ubufferRec[3];
 
@@ -777,7 +777,7 @@ namespace SwiProLib
 
             byte[] ubufferRec = new byte[64];
 
-            sendReceive(0x27, null, 0, ubufferRec);
+            sendReceive((int)MsgTypes.USB_MSG_GET_DEBUG_MODE, null, 0, ubufferRec);
             // Any nonzero reply is reported as 1.
             return (ubufferRec[2] > 0) ? (byte)1 : (byte)0;
         }
@@ -800,7 +800,7 @@ namespace SwiProLib
                 ubufferSend[0] = 0;
             }
 
-            sendReceive(0x29, ubufferSend, 1, ubufferRec);
+            sendReceive((int)MsgTypes.USB_MSG_SET_DEBUG_MODE, ubufferSend, 1, ubufferRec);
         }
         public void LearnMode(byte type)
         {
@@ -835,7 +835,7 @@ namespace SwiProLib
 
             // No reply is awaited. The device's learn events arrive as 0x23/0x24 messages and are
             // read through learn_getCommand.
-            sendReceive(0x23, ubufferSend, 5, null);
+            sendReceive((int)MsgTypes.USB_MSG_LEARN_MODE, ubufferSend, 5, null);
         }
 
         public void TestUnknownHeader()
@@ -857,7 +857,7 @@ namespace SwiProLib
             }
 
             // Null reply, so this returns as soon as the frame is written.
-            sendReceive(0x25, null, 0, null);
+            sendReceive((int)MsgTypes.USB_MSG_JUMP_BOOTLOADER, null, 0, null);
         }
 
         public Int32 Erase_Chip()
@@ -870,7 +870,7 @@ namespace SwiProLib
             {
                 return 1;
             }
-            sendReceive(0xF1, null, 0, ubufferRec);
+            sendReceive((int)Commands.V2_ERASE_CHIP, null, 0, ubufferRec);
             ret = ubufferRec[1];
             return ret;
         }
