@@ -29,7 +29,7 @@ namespace TelneNix
         /// Returns the first line of the file, resolved against the working directory. It returns
         /// null for an empty file, and on a read error it shows the message and returns null.
         /// </summary>
-        public string Readcolor1()
+        public string Readcolor()
         {
             try
             {
@@ -157,7 +157,7 @@ namespace TelneNix
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             BrushConverter bc = new BrushConverter();
-            string selectcolor = Readcolor1();
+            string selectcolor = Readcolor();
             MsgButton1.Foreground = (Brush)bc.ConvertFrom("#FF3399FF");
             MsgButton2.Foreground = (Brush)bc.ConvertFrom("#FF3399FF");
             MsgButton3.Foreground = (Brush)bc.ConvertFrom("#FF3399FF");

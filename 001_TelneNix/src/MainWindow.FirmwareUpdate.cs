@@ -43,7 +43,7 @@ namespace TelneNix
             string s = "none";
             string d = "none";
             string b = "none";
-            string sw_version = null;
+            string bootloaderName = null;
             string[] version2 = null;
             string Firmware = null, Bootloader = null, Bootloader_Updater = null, Firmware_URL = null, Firmware_FileName = null, Bootloader_URL = null, Bootloader_FileName = null, Bootloader_Updater_FileName = null, Bootloader_Updater_URL = null;
 
@@ -215,8 +215,8 @@ namespace TelneNix
 
                                     if (result_BL)
                                     {
-                                        sw_version = appSettings[prodLabel + "BL"] ?? "Not Found";
-                                        if (Bootloader_FileName.Equals(sw_version)) d = "DOWNLOADED";
+                                        bootloaderName = appSettings[prodLabel + "BL"] ?? "Not Found";
+                                        if (Bootloader_FileName.Equals(bootloaderName)) d = "DOWNLOADED";
                                         else d = "NOTDOWNLOADED";
                                     }
 
@@ -644,14 +644,14 @@ namespace TelneNix
                 Dispatcher.Invoke(delegate
                 {
                     lblwarning.Text = "";
-                    Run myRun10 = new Run("WARNING:");
-                    myRun10.FontWeight = FontWeights.Bold;
-                    lblwarning.Inlines.Add(myRun10);
+                    Run warningRun = new Run("WARNING:");
+                    warningRun.FontWeight = FontWeights.Bold;
+                    lblwarning.Inlines.Add(warningRun);
                     lblwarning.Inlines.Add(" Do not unplug your device.");
                     this.Cursor = Cursors.Wait;
                 });
 
-                string update_filepath2 = null;
+                string updateFile = null;
                 String prodLabel = getProductLabel();
 
                 if (counter == 0)
@@ -678,10 +678,10 @@ namespace TelneNix
                     openFileDialog1.RestoreDirectory = true;
                     if (openFileDialog1.ShowDialog() == true)
                     {
-                        update_filepath2 = openFileDialog1.FileName;
-                        StreamReader reader4 = new StreamReader(update_filepath2);
-                        initialDir = reader4.ReadLine();
-                        reader4.Close();
+                        updateFile = openFileDialog1.FileName;
+                        StreamReader reader = new StreamReader(updateFile);
+                        initialDir = reader.ReadLine();
+                        reader.Close();
                     }
                     else
                     {
@@ -698,30 +698,30 @@ namespace TelneNix
                 }
                 else
                 {
-                    update_filepath2 = cpxUpdateFilePath;
-                    StreamReader reader5 = new StreamReader(update_filepath2);
-                    initialDir = reader5.ReadLine();
-                    reader5.Close();
+                    updateFile = cpxUpdateFilePath;
+                    StreamReader reader = new StreamReader(updateFile);
+                    initialDir = reader.ReadLine();
+                    reader.Close();
                 }
 
                 //make sure firmware directory exists
-                DirectoryInfo firmarepath2 = new DirectoryInfo(initialDir); //if it does, check if files in update log file exist.
+                DirectoryInfo updateDirectory = new DirectoryInfo(initialDir); //if it does, check if files in update log file exist.
                 System.Collections.Specialized.NameValueCollection appSettings = ConfigurationManager.AppSettings;
                 prodLabel = getProductLabel();
 
                 String CpxUpdFWaloneUpdate = appSettings[prodLabel + "UpdateFWOnly"] ?? "Not Found";
 
-                int counter2 = 0;
-                if (CpxUpdFWaloneUpdate == "true" && CpxUpdFWaloneUpdate != "Not Found") counter2 = 1;
-                else counter2 = 3;
+                int updateCount = 0;
+                if (CpxUpdFWaloneUpdate == "true" && CpxUpdFWaloneUpdate != "Not Found") updateCount = 1;
+                else updateCount = 3;
 
                 String firmwarename = appSettings[prodLabel + "FM"] ?? "Not Found";
-                String sw_version = appSettings[prodLabel + "BL"] ?? "Not Found";
-                String bootloader_Version = appSettings[prodLabel + "BLU"] ?? "Not Found";
+                String bootloaderName = appSettings[prodLabel + "BL"] ?? "Not Found";
+                String bootloaderUpdaterName = appSettings[prodLabel + "BLU"] ?? "Not Found";
 
                 //if bootloader and bootloader updater are in file, means the system is downloaded. 
                 int update_existing_files = 0;
-                if (CpxUpdFWaloneUpdate == "true" && (firmwarename == "Not Found" || !System.IO.File.Exists(firmarepath2 + @"\" + firmwarename)))
+                if (CpxUpdFWaloneUpdate == "true" && (firmwarename == "Not Found" || !System.IO.File.Exists(updateDirectory + @"\" + firmwarename)))
                 {
                     update_existing_files = 1;
                 }
@@ -729,10 +729,10 @@ namespace TelneNix
                 {
                     update_existing_files = 1;
                 }
-                else if (CpxUpdFWaloneUpdate == "false" && (firmwarename == "Not Found" || sw_version == "Not Found" ||
-                     bootloader_Version == "Not Found" || !System.IO.File.Exists(firmarepath2 + firmwarename) ||
-                     !System.IO.File.Exists(firmarepath2 + sw_version) ||
-                     !System.IO.File.Exists(firmarepath2 + bootloader_Version)))
+                else if (CpxUpdFWaloneUpdate == "false" && (firmwarename == "Not Found" || bootloaderName == "Not Found" ||
+                     bootloaderUpdaterName == "Not Found" || !System.IO.File.Exists(updateDirectory + firmwarename) ||
+                     !System.IO.File.Exists(updateDirectory + bootloaderName) ||
+                     !System.IO.File.Exists(updateDirectory + bootloaderUpdaterName)))
                 {
                     update_existing_files = 1;
                 }
@@ -809,12 +809,12 @@ namespace TelneNix
                 }
 
                 //if the new full package version {bootloader update, new bootloader, firmware}
-                switch (counter2)
+                switch (updateCount)
                 {
                     case 3:
 
-                        bootloaderUpdaterFileName = initialDir + @"\" + bootloader_Version;
-                        bootloaderFileName = initialDir + @"\" + sw_version;
+                        bootloaderUpdaterFileName = initialDir + @"\" + bootloaderUpdaterName;
+                        bootloaderFileName = initialDir + @"\" + bootloaderName;
                         firmwareUpdateFileName = initialDir + @"\" + firmwarename;
                         
                         startingFirmwareFile = bootloaderUpdaterFileName;

@@ -54,11 +54,11 @@ namespace TelneNix
                         // still up.
                         if (readData_usb[1] == 0x23)
                         {
-                            byte[] readyata = { 0x24, 0x01, 0x01, 0x00, 0x00, 0x00, 0x00 };
+                            byte[] learnModeReply = { 0x24, 0x01, 0x01, 0x00, 0x00, 0x00, 0x00 };
                             usbConn.detectDevice();
                             if (usbConn.getConnectionState())
                             {
-                                usbConn.writeData(readyata);
+                                usbConn.writeData(learnModeReply);
 
                             }
                         }

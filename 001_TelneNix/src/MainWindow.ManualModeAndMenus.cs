@@ -221,22 +221,22 @@ namespace TelneNix
                     // tested but ignored. Example: 5 is binary 0101, so buttons 9 and 11 go down
                     // and 10 and 12 stay up.
                     var radiodip = Convert.ToInt32(webRadioDIP);
-                    for (int iii = 1; iii < 9; iii++)
+                    for (int bit = 1; bit < 9; bit++)
                     {
-                        bool bit1 = !((radiodip & (1 << (iii - 1))) == 0);
-                        if (bit1 == true && iii == 1)
+                        bool isSet = !((radiodip & (1 << (bit - 1))) == 0);
+                        if (isSet && bit == 1)
                         {
                             DefaultDIPButton9.Background = (ImageBrush)Application.Current.Resources["dipdown"];
                         }
-                        if (bit1 == true && iii == 2)
+                        if (isSet && bit == 2)
                         {
                             DefaultDIPButton10.Background = (ImageBrush)Application.Current.Resources["dipdown"];
                         }
-                        if (bit1 == true && iii == 3)
+                        if (isSet && bit == 3)
                         {
                             DefaultDIPButton11.Background = (ImageBrush)Application.Current.Resources["dipdown"];
                         }
-                        if (bit1 == true && iii == 4)
+                        if (isSet && bit == 4)
                         {
                             DefaultDIPButton12.Background = (ImageBrush)Application.Current.Resources["dipdown"];
                         }

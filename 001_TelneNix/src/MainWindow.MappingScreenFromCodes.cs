@@ -56,8 +56,8 @@ namespace TelneNix
             if (CheckForInternetConnection(globalWebPage + "mappingtable&cardipset=" + car + "&radiodipset=" + radio + "&language=" + AppLanguage))
             {
                 string json;
-                using (WebClient nonApiClient = new WebClient())
-                    json = nonApiClient.DownloadString(globalWebPage + "mappingtable&cardipset=" + car + "&radiodipset=" + radio + "&language=" + AppLanguage);
+                using (WebClient webClient = new WebClient())
+                    json = webClient.DownloadString(globalWebPage + "mappingtable&cardipset=" + car + "&radiodipset=" + radio + "&language=" + AppLanguage);
                 JavaScriptSerializer serializer = new JavaScriptSerializer();
                 var inVehicles = serializer.Deserialize<Dictionary<string, dynamic>>(json);
                 carMapping = inVehicles["mapping"]["car"];
@@ -89,13 +89,13 @@ namespace TelneNix
                 // If this request is skipped, the combo boxes still get an empty function list.
                 if (CheckForInternetConnection(globalWebPage + "radiofunctions&radiodipset=" + radio + "&language=" + AppLanguage))
                 {
-                    string json2;
-                    using (WebClient nonApiClient2 = new WebClient())
-                        json2 = nonApiClient2.DownloadString(globalWebPage + "radiofunctions&radiodipset=" + radio + "&language=" + AppLanguage);
-                    if (json2 != null)
+                    string radioJson;
+                    using (WebClient webClient = new WebClient())
+                        radioJson = webClient.DownloadString(globalWebPage + "radiofunctions&radiodipset=" + radio + "&language=" + AppLanguage);
+                    if (radioJson != null)
                     {
-                        JavaScriptSerializer serializer2 = new JavaScriptSerializer();
-                        var inRadioFunctions = serializer2.Deserialize<Dictionary<string, dynamic>>(json2);
+                        JavaScriptSerializer radioSerializer = new JavaScriptSerializer();
+                        var inRadioFunctions = radioSerializer.Deserialize<Dictionary<string, dynamic>>(radioJson);
                         ArrayList rFun = inRadioFunctions["radio functions"];
                         for (int i = 0; i < rFun.Count; i++)
                         {
@@ -123,31 +123,29 @@ namespace TelneNix
 
             // Both lists start with one extra entry ("position0" and None), so index i in the car
             // list still lines up with index i in the radio list.
-            ArrayList ownArray = new ArrayList();
-            ArrayList ownArray2 = new ArrayList();
-            ownArray.Add("position0");
-            ownArray2.Add((Application.Current.Resources["txt_None"] as string));
+            ArrayList carTexts = new ArrayList();
+            ArrayList radioTexts = new ArrayList();
+            carTexts.Add("position0");
+            radioTexts.Add((Application.Current.Resources["txt_None"] as string));
             // The foreach casts every element to string, so a non-string entry throws.
-            foreach (string tempString in carMapping)
+            foreach (string text in carMapping)
             {
-                string newString = tempString;
-                ownArray.Add(newString);
+                carTexts.Add(text);
             }
 
-            foreach (string tempString in radioMapping)
+            foreach (string text in radioMapping)
             {
-                string newString = tempString;
-                ownArray2.Add(newString);
+                radioTexts.Add(text);
             }
 
-            string[] str1 = (string[])ownArray.ToArray(typeof(string));
-            string[] str2 = (string[])ownArray2.ToArray(typeof(string));
+            string[] carTextArray = (string[])carTexts.ToArray(typeof(string));
+            string[] radioTextArray = (string[])radioTexts.ToArray(typeof(string));
             // The default table is shown only when the car and radio lists are the same length.
             // Otherwise it is skipped without a message. If the mapping request was not made, both
             // arrays hold just the one extra entry and a one-row table is still shown.
-            if (str1.Length == str2.Length)
+            if (carTextArray.Length == radioTextArray.Length)
             {
-                ShowDefaultMappingTable2(str1, str2);
+                ShowDefaultMappingTable2(carTextArray, radioTextArray);
             }
         
             this.Cursor = Cursors.Arrow;

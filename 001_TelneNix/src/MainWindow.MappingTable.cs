@@ -27,41 +27,41 @@ namespace TelneNix
                 // keep their current selections.
                 if (!CheckForInternetConnection(globalWebPage + "mappingtable&cardipset=" + dipCar + "&radiodipset=" + dipRadio + "&language=" + AppLanguage)) return;
 
-                string Wresult;
-                using (WebClient Wclient = new WebClient())
-                    Wresult = Wclient.DownloadString(globalWebPage + "radiofunctions&radiodipset=" + dipRadio + "&language=" + AppLanguage);
+                string radioFunctionsJson;
+                using (WebClient webClient = new WebClient())
+                    radioFunctionsJson = webClient.DownloadString(globalWebPage + "radiofunctions&radiodipset=" + dipRadio + "&language=" + AppLanguage);
 
-                JavaScriptSerializer jsonSerializer1 = new JavaScriptSerializer();
+                JavaScriptSerializer radioFunctionsSerializer = new JavaScriptSerializer();
 
-                System.Collections.Generic.Dictionary<string, dynamic> items1 = jsonSerializer1.Deserialize<System.Collections.Generic.Dictionary<string, dynamic>>(Wresult);
+                System.Collections.Generic.Dictionary<string, dynamic> radioFunctionsData = radioFunctionsSerializer.Deserialize<System.Collections.Generic.Dictionary<string, dynamic>>(radioFunctionsJson);
 
                 // The key contains a space and has to match the service's JSON exactly. A missing
                 // key throws KeyNotFoundException, which ends in the catch.
-                dynamic funcList = items1["radio functions"];
+                dynamic funcList = radioFunctionsData["radio functions"];
 
-                ArrayList arr2 = funcList;
+                ArrayList radioFunctionList = funcList;
 
-                string Wresult1;
-                using (WebClient Wclient1 = new WebClient())
-                    Wresult1 = Wclient1.DownloadString(globalWebPage + "mappingtable&cardipset=" + dipCar + "&radiodipset=" + dipRadio + "&language=" + AppLanguage);
+                string mappingJson;
+                using (WebClient webClient = new WebClient())
+                    mappingJson = webClient.DownloadString(globalWebPage + "mappingtable&cardipset=" + dipCar + "&radiodipset=" + dipRadio + "&language=" + AppLanguage);
 
-                JavaScriptSerializer jsonSerializer2 = new JavaScriptSerializer();
+                JavaScriptSerializer mappingSerializer = new JavaScriptSerializer();
 
-                System.Collections.Generic.Dictionary<string, dynamic> items2 = jsonSerializer2.Deserialize<System.Collections.Generic.Dictionary<string, dynamic>>(Wresult1);
+                System.Collections.Generic.Dictionary<string, dynamic> mappingData = mappingSerializer.Deserialize<System.Collections.Generic.Dictionary<string, dynamic>>(mappingJson);
 
-                dynamic mappingTable = items2["mapping"];
+                dynamic mappingTable = mappingData["mapping"];
 
-                ArrayList arr3 = mappingTable["car"];
-                ArrayList arr4 = mappingTable["radio"];
+                ArrayList carEntries = mappingTable["car"];
+                ArrayList radioEntries = mappingTable["radio"];
 
-                // arr5 and arr6 are parallel: the car text at an index belongs to the radio
-                // function at the same index. ToArray throws if any element is not a string, and
-                // the catch below handles it.
-                string[] arr5 = (string[])arr3.ToArray(typeof(string));
+                // mappedCarButtons and mappedRadioFunctions are parallel: the car text at an index
+                // belongs to the radio function at the same index. ToArray throws if any element is
+                // not a string, and the catch below handles it.
+                string[] mappedCarButtons = (string[])carEntries.ToArray(typeof(string));
 
-                string[] arr6 = (string[])arr4.ToArray(typeof(string));
+                string[] mappedRadioFunctions = (string[])radioEntries.ToArray(typeof(string));
               
-                string[] fullRadioFuncs = (string[])arr2.ToArray(typeof(string));
+                string[] fullRadioFuncs = (string[])radioFunctionList.ToArray(typeof(string));
 
                 byte[] remap1 = new Byte[16];
 
@@ -88,10 +88,10 @@ namespace TelneNix
                         {
                             int indexer = 0;
 
-                            if (arr6.Contains(fullRadioFuncs[remap1[i] - 1]))
+                            if (mappedRadioFunctions.Contains(fullRadioFuncs[remap1[i] - 1]))
                             {
-                                indexer = Array.FindIndex(arr6, row => row == fullRadioFuncs[remap1[i] - 1]);
-                                txt_function2 = arr5[indexer];
+                                indexer = Array.FindIndex(mappedRadioFunctions, row => row == fullRadioFuncs[remap1[i] - 1]);
+                                txt_function2 = mappedCarButtons[indexer];
                                 string cardTxt = txt_function2;
                                 string strLeft = CheckBtnText(cardTxt, configure5Button2, configure5Button3, configure5Button4, configure5Button5,
                                                               configure5Button6, configure5Button7, configure5Button8, configure5Button9,
@@ -108,10 +108,10 @@ namespace TelneNix
                         {
                             int indexer = 0;
 
-                            if (arr6.Contains(remap1[i].ToString()))
+                            if (mappedRadioFunctions.Contains(remap1[i].ToString()))
                             {
-                                indexer = Array.FindIndex(arr6, row => row == remap1[i].ToString());
-                                txt_function2 = arr5[indexer];
+                                indexer = Array.FindIndex(mappedRadioFunctions, row => row == remap1[i].ToString());
+                                txt_function2 = mappedCarButtons[indexer];
                                 string cardTxt = txt_function2;
 
                                 string strLeft = CheckBtnText(cardTxt, configure5Button2, configure5Button3, configure5Button4, configure5Button5,
@@ -141,11 +141,11 @@ namespace TelneNix
                         {
                             int indexer = 0;
 
-                            if (arr6.Contains(fullRadioFuncs[webTable1[i] - 1]))
+                            if (mappedRadioFunctions.Contains(fullRadioFuncs[webTable1[i] - 1]))
                             {
-                                indexer = Array.FindIndex(arr6, row => row == fullRadioFuncs[webTable1[i] - 1]);
+                                indexer = Array.FindIndex(mappedRadioFunctions, row => row == fullRadioFuncs[webTable1[i] - 1]);
 
-                                string txt_function1 = arr5[indexer];
+                                string txt_function1 = mappedCarButtons[indexer];
 
                                 string cardTxt = txt_function1;
 

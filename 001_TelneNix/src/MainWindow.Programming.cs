@@ -222,44 +222,44 @@ namespace TelneNix
                     // DIPButton3 down and leaves the rest up. Bits above bit 7 are never read.
                     for (int i = 1; i < 9; i++)
                     {
-                        bool boolTest = ((carDipsValue & (1 << (i - 1))) != 0);
+                        bool isSet = ((carDipsValue & (1 << (i - 1))) != 0);
 
-                        if (boolTest == true && i == 1)
+                        if (isSet && i == 1)
                         {
                             DIPButton1.Background = Application.Current.Resources["dipdown"] as ImageBrush;
                         }
 
-                        if (boolTest == true && i == 2)
+                        if (isSet && i == 2)
                         {
                             DIPButton2.Background = Application.Current.Resources["dipdown"] as ImageBrush;
                         }
 
-                        if (boolTest == true && i == 3)
+                        if (isSet && i == 3)
                         {
                             DIPButton3.Background = Application.Current.Resources["dipdown"] as ImageBrush;
                         }
 
-                        if (boolTest == true && i == 4)
+                        if (isSet && i == 4)
                         {
                             DIPButton4.Background = Application.Current.Resources["dipdown"] as ImageBrush;
                         }
 
-                        if (boolTest == true && i == 5)
+                        if (isSet && i == 5)
                         {
                             DIPButton5.Background = Application.Current.Resources["dipdown"] as ImageBrush;
                         }
 
-                        if (boolTest == true && i == 6)
+                        if (isSet && i == 6)
                         {
                             DIPButton6.Background = Application.Current.Resources["dipdown"] as ImageBrush;
                         }
 
-                        if (boolTest == true && i == 7)
+                        if (isSet && i == 7)
                         {
                             DIPButton7.Background = Application.Current.Resources["dipdown"] as ImageBrush;
                         }
 
-                        if (boolTest == true && i == 8)
+                        if (isSet && i == 8)
                         {
                             DIPButton8.Background = Application.Current.Resources["dipdown"] as ImageBrush;
                         }
@@ -271,20 +271,20 @@ namespace TelneNix
                     // down. Bits 4–7 are tested but change nothing.
                     for (int i = 1; i < 9; i++)
                     {
-                        bool boolTest = ((radioDipsValue & (1 << (i - 1))) != 0);
-                        if (boolTest == true && i == 1)
+                        bool isSet = ((radioDipsValue & (1 << (i - 1))) != 0);
+                        if (isSet && i == 1)
                         {
                             DIPButton9.Background = Application.Current.Resources["dipdown"] as ImageBrush;
                         }
-                        if (boolTest == true && i == 2)
+                        if (isSet && i == 2)
                         {
                             DIPButton10.Background = Application.Current.Resources["dipdown"] as ImageBrush;
                         }
-                        if (boolTest == true && i == 3)
+                        if (isSet && i == 3)
                         {
                             DIPButton11.Background = Application.Current.Resources["dipdown"] as ImageBrush;
                         }
-                        if (boolTest == true && i == 4)
+                        if (isSet && i == 4)
                         {
                             DIPButton12.Background = Application.Current.Resources["dipdown"] as ImageBrush;
                         }
@@ -303,21 +303,21 @@ namespace TelneNix
 
         private void getConfigValueFromServer()
         {
-            string webCofigUrl = "";
+            string webConfigUrl = "";
             if (isDordevia)
             {
-                webCofigUrl = globalWebPage + "dipset&year=" + year2 + "&make=" + make2 + "&model=" + model2 + "&mark=" + mark2 + "&radio=" + radiomake2 + "&option=" + option2 + "&language=" + AppLanguage;
+                webConfigUrl = globalWebPage + "dipset&year=" + year2 + "&make=" + make2 + "&model=" + model2 + "&mark=" + mark2 + "&radio=" + radiomake2 + "&option=" + option2 + "&language=" + AppLanguage;
             }
             else
             {
-                webCofigUrl = globalWebPage + "dipset&year=" + year2 + "&make=" + make2 + "&model=" + model2 + "&radio=" + radiomake2 + "&option=" + option2 + "&language=" + AppLanguage;
+                webConfigUrl = globalWebPage + "dipset&year=" + year2 + "&make=" + make2 + "&model=" + model2 + "&radio=" + radiomake2 + "&option=" + option2 + "&language=" + AppLanguage;
             }
             // When the server is unreachable, the method warns and clears webConfigData, so no
             // earlier vehicle's webCarDIP and webRadioDIP are used.
-            if (CheckForInternetConnection(webCofigUrl))
+            if (CheckForInternetConnection(webConfigUrl))
             {
                 using (WebClient webClient = new WebClient())
-                    webConfigData = webClient.DownloadString(webCofigUrl);
+                    webConfigData = webClient.DownloadString(webConfigUrl);
                 var javaScriptSerializer = new JavaScriptSerializer();
                 // The response must be a JSON object containing both "car dipset" and "radio
                 // dipset". A missing key throws KeyNotFoundException to the caller.
@@ -339,20 +339,20 @@ namespace TelneNix
         /// </summary>
         private void getDefConfigValueFromServer()
         {
-            string webCofigUrl = "";
+            string webConfigUrl = "";
             if (isDordevia)
             {
-                webCofigUrl = globalWebPage + "dipset&year=" + year2 + "&make=" + make2 + "&model=" + model2 + "&radio=" + manualModeRadio + "&option=" + option2 + "&mark=" + mark2 + "&language=" + AppLanguage;
+                webConfigUrl = globalWebPage + "dipset&year=" + year2 + "&make=" + make2 + "&model=" + model2 + "&radio=" + manualModeRadio + "&option=" + option2 + "&mark=" + mark2 + "&language=" + AppLanguage;
             }
             else
             {
-                webCofigUrl = globalWebPage + "dipset&year=" + year2 + "&make=" + make2 + "&model=" + model2 + "&radio=" + manualModeRadio + "&option=" + option2 + "&language=" + AppLanguage;
+                webConfigUrl = globalWebPage + "dipset&year=" + year2 + "&make=" + make2 + "&model=" + model2 + "&radio=" + manualModeRadio + "&option=" + option2 + "&language=" + AppLanguage;
             }
             
-            if (CheckForInternetConnection(webCofigUrl))
+            if (CheckForInternetConnection(webConfigUrl))
             {
                 using (WebClient webClient = new WebClient())
-                    webConfigData = webClient.DownloadString(webCofigUrl);
+                    webConfigData = webClient.DownloadString(webConfigUrl);
                 var javaScriptSerializer = new JavaScriptSerializer();
                 var data = javaScriptSerializer.Deserialize<Dictionary<string, dynamic>>(webConfigData);
                 webRadioDIP = data["radio dipset"];

@@ -69,14 +69,12 @@ namespace TelneNix
 
                     try
                     {
-                        byte[] tmpbuf = binReader.ReadBytes(2);
-                        byte tmpbuf0 = tmpbuf[0];
-                        byte tmpbuf1 = tmpbuf[1];
+                        byte[] header = binReader.ReadBytes(2);
 
                         // The expected layout is 36 bytes: the header bytes 0x3C 0xE9, the car
                         // DIP, the radio DIP, 16 bytes of remap1 and 16 bytes of remap2
                         // (2+1+1+16+16 = 36).
-                        if ((AllBytes.Length == 36) && (tmpbuf[0] == 0x3C) && (tmpbuf[1] == 0xE9))
+                        if ((AllBytes.Length == 36) && (header[0] == 0x3C) && (header[1] == 0xE9))
                         {
                             byte cardip = binReader.ReadByte();
                             byte radiodip = binReader.ReadByte();
