@@ -655,7 +655,6 @@ namespace TelneNix
             }
             else
             {
-                string errorMsg = "";
                 WriteToLog(args.Error.Message);
             }
         }
